@@ -1,0 +1,4 @@
+namespace BralaZa.ACSAgent.TCP
+{
+    internal delegate void tcpServerConnectionChanged(TcpServerConnection connection);
+}

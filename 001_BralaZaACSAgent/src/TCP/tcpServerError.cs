@@ -1,0 +1,6 @@
+using System;
+
+namespace BralaZa.ACSAgent.TCP
+{
+    internal delegate void tcpServerError(TcpServer server, Exception e);
+}
