@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Builds BralaZa.sln and runs every test under Mono and Xvfb (the README's test command).
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build BralaZa.sln -nologo -v q
+export LANG=ru_RU.UTF-8 MONO_IOMAP=all
+xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  tests/BralaZa.Tests/bin/Debug/net48/BralaZa.Tests.dll -parallel none "$@"
