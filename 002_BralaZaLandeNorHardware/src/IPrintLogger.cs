@@ -6,6 +6,15 @@ using System.Runtime.InteropServices;
 namespace BralaZa.LandeNor.Hardware
 {
     /// <summary>
+    /// Logging contract with one method for info messages and one for error messages.
+    /// </summary>
+    public interface IPrintLogger
+    {
+        void Info(string message);
+        void Error(string message);
+    }
+
+    /// <summary>
     /// Sends raw bytes straight to a Windows print queue, bypassing the driver's rendering, so the
     /// data must be in the printer's own command language.
     /// </summary>

@@ -1,5 +1,4 @@
 using BralaZa.LandeNor.Hardware.Common;
-using BralaZa.LandeNor.Hardware.FiscalPrinters.TCP;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -917,6 +916,71 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 Logger.Error(ex, "AMAN logout error");
             }
+        }
+
+        /// <summary>
+        /// The service gives no shift state; the caller (ServerForm.CheckSessionState) catches this.
+        /// </summary>
+        public override bool DayOpened()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void ReleaseDevice()
+        {
+            Dispose();
+        }
+
+        /// <summary>
+        /// The next operation logs in again as the new cashier.
+        /// </summary>
+        public override void SetCashierName(string cashierName)
+        {
+            CashierName = cashierName;
+            InvalidateToken();
+        }
+
+        public override void PrintNonFiscalDocumentBankCheck(string check)
+        {
+        }
+
+        public override void PrintArbitraryNonFiscalDocument(List<string> rows)
+        {
+        }
+
+        public override void CancelDocument(int errorCode = 0)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void PrintNonFiscalDocument(FiscalCheck check)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override List<string> GetDeviceList()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetCheckHeader(List<string> headerLines, bool printBorder)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetCheckFooter(List<string> footerLines)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetDepartaments(List<Departament> deps)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetArts(List<Art> arts, int DepNum)
+        {
+            throw new NotSupportedException();
         }
 
         public override bool IsPaperPresent()

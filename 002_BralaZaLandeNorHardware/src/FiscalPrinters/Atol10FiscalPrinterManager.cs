@@ -446,6 +446,46 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             }
         }
 
+        public override void SetCashierName(string cashierName)
+        {
+            SetCashierNameAndPassword(cashierName, "");
+        }
+
+        public override void PrintFiscalDocument(FiscalCheck check, int password)
+        {
+            PrintFiscalDocument(check);
+        }
+
+        public override void ReleaseDevice()
+        {
+            Dispose();
+        }
+
+        public override List<string> GetDeviceList()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetCheckHeader(List<string> headerLines, bool printBorder)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetCheckFooter(List<string> footerLines)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetDepartaments(List<Departament> deps)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetArts(List<Art> arts, int DepNum)
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Проверяет закрытие документа
         /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Atol.Drivers10.Fptr;
 using BralaZa.LandeNor.Hardware.Common;
 
 namespace BralaZa.LandeNor.Hardware.FiscalPrinters
