@@ -1,14 +1,81 @@
+// Stand-in for the OPOS POS printer control (OposPOSPrinter_1_8_Lib.OPOSPOSPrinter), not the real
+// one. It follows the OPOS life cycle (Open, ClaimDevice, DeviceEnabled, ReleaseDevice, Close; results
+// 0 success, 101 closed, 103 not claimed, 105 disabled) and collects what is printed until CutPaper,
+// which writes it as one block to a journal file.
+// Journal: OPOSPOSPrinter.JournalPath; by default the environment variable OPOS_JOURNAL, else
+// opos-journal.txt beside this assembly.
+using System;
+using System.IO;
+using System.Text;
+
 namespace OposPOSPrinter_1_8_Lib
 {
     public class OPOSPOSPrinter
     {
-        public bool DeviceEnabled { get; set; }
-        public int Open(string deviceName) { return 0; }
-        public int ClaimDevice(int timeout) { return 0; }
-        public int PrintNormal(int station, string data) { return 0; }
-        public int PrintBarCode(int station, string data, int symbology, int height, int width, int alignment, int textPosition) { return 0; }
-        public int CutPaper(int percentage) { return 0; }
-        public int ReleaseDevice() { return 0; }
-        public int Close() { return 0; }
+        public static string JournalPath = Environment.GetEnvironmentVariable("OPOS_JOURNAL")
+            ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "opos-journal.txt");
+
+        const int Success = 0, Closed = 101, NotClaimed = 103, Disabled = 105;
+
+        string device;
+        bool claimed;
+        bool enabled;
+        readonly StringBuilder page = new StringBuilder();
+
+        /// <summary>Enabling takes effect only on an opened and claimed device.</summary>
+        public bool DeviceEnabled
+        {
+            get { return enabled; }
+            set { enabled = value && claimed; }
+        }
+
+        public int Open(string deviceName)
+        {
+            device = deviceName;
+            return Success;
+        }
+
+        public int ClaimDevice(int timeout)
+        {
+            if (device == null) return Closed;
+            claimed = true;
+            return Success;
+        }
+
+        public int PrintNormal(int station, string data)
+        {
+            if (!enabled) return Disabled;
+            page.Append(data);
+            return Success;
+        }
+
+        public int PrintBarCode(int station, string data, int symbology, int height, int width, int alignment, int textPosition)
+        {
+            if (!enabled) return Disabled;
+            page.AppendLine().AppendLine("ШК: " + data);
+            return Success;
+        }
+
+        public int CutPaper(int percentage)
+        {
+            if (!enabled) return Disabled;
+            File.AppendAllText(JournalPath, "==== ЧЕК (" + device + ") ====" + Environment.NewLine + page + Environment.NewLine, Encoding.UTF8);
+            page.Clear();
+            return Success;
+        }
+
+        public int ReleaseDevice()
+        {
+            if (!claimed) return NotClaimed;
+            claimed = enabled = false;
+            return Success;
+        }
+
+        public int Close()
+        {
+            device = null;
+            claimed = enabled = false;
+            return Success;
+        }
     }
 }
