@@ -448,7 +448,7 @@ namespace Atol.Drivers10.Fptr
             sb.AppendLine(string.Format("ДОК: {0}  СМЕНА: {1}  КАССИР: {2}  {3:dd.MM.yyyy HH:mm:ss}", D.DocumentNumber, D.ShiftNumber, D.Cashier, DateTime.Now));
             foreach (var line in lines) sb.AppendLine(line);
             sb.AppendLine();
-            File.AppendAllText(JournalPath, sb.ToString(), Encoding.UTF8);
+            File.AppendAllText(JournalPath, sb.ToString(), new UTF8Encoding(false));
         }
 
         static string Money(decimal value) => value.ToString("0.00", CultureInfo.InvariantCulture);

@@ -59,7 +59,7 @@ namespace OposPOSPrinter_1_8_Lib
         public int CutPaper(int percentage)
         {
             if (!enabled) return Disabled;
-            File.AppendAllText(JournalPath, "==== ЧЕК (" + device + ") ====" + Environment.NewLine + page + Environment.NewLine, Encoding.UTF8);
+            File.AppendAllText(JournalPath, "==== ЧЕК (" + device + ") ====" + Environment.NewLine + page + Environment.NewLine, new UTF8Encoding(false));
             page.Clear();
             return Success;
         }

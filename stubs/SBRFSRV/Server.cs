@@ -62,7 +62,7 @@ namespace SBRFSRV
                 return 1;
             }
             parameters["Cheque"] = slip;
-            File.AppendAllText(JournalPath, "==== СЛИП ====" + Environment.NewLine + slip + Environment.NewLine + Environment.NewLine, Encoding.UTF8);
+            File.AppendAllText(JournalPath, "==== СЛИП ====" + Environment.NewLine + slip + Environment.NewLine + Environment.NewLine, new UTF8Encoding(false));
             return 0;
         }
 

@@ -151,7 +151,7 @@ namespace Servers
             sb.AppendLine(string.Format("ДОК: {0}  СМЕНА: {1}  КАССИР: {2}  {3:dd.MM.yyyy HH:mm:ss}", documentNumber, shiftNumber, user, DateTime.Now));
             foreach (var line in lines) sb.AppendLine(line);
             sb.AppendLine();
-            File.AppendAllText(JournalPath, sb.ToString(), Encoding.UTF8);
+            File.AppendAllText(JournalPath, sb.ToString(), new UTF8Encoding(false));
             return documentNumber;
         }
 
