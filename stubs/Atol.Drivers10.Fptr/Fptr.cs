@@ -4,7 +4,9 @@
 // block to a journal file.
 // Journal: Fptr.JournalPath; by default the environment variable ATOL10_JOURNAL, else
 // atol10-journal.txt beside this assembly. Fptr.Device is the register (tests may set PaperPresent or
-// ShiftOpenedAt, or replace it with a new KktState to start afresh).
+// ShiftOpenedAt, or replace it with a new KktState to start afresh). A marking code passes the register's
+// check when it has the form 01<14 digits>21<serial> and has not been sold already; a closed shift is
+// opened by the first fiscal document, as the register does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
