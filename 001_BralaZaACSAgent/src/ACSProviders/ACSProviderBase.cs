@@ -1,5 +1,4 @@
 using BralaZa.ACSAgent.Common;
-using BralaZa.ACSAgent.CustomException;
 using BralaZa.ACSAgent.Data;
 using BralaZa.ACSAgent.Log;
 using Newtonsoft.Json.Linq;

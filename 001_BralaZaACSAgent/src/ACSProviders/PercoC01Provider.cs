@@ -1,6 +1,5 @@
 using BralaZa.ACSAgent.Common;
 using BralaZa.ACSAgent.Data;
-using BralaZa.ACSAgent.Filters;
 using BralaZa.ACSAgent.Helpers;
 using BralaZa.ACSAgent.Log;
 using BralaZa.ACSAgent.TCP;

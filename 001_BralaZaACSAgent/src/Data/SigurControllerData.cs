@@ -1,0 +1,9 @@
+namespace BralaZa.ACSAgent.Data
+{
+    /// <summary>
+    /// Контроллер Sigur
+    /// </summary>
+    public class SigurControllerData : ACSControllerData
+    {
+    }
+}
