@@ -33,7 +33,13 @@ namespace BralaZa.ACSAgent.ACSProviders
 
         public override bool GetConnectionconnectionState(ACSControllerData controller)
         {
-            return controlersDictonary.ContainsValue(controller as PercoC01ControllerData);
+            var percoController = controller as PercoC01ControllerData;
+            return percoController != null && controlersDictonary.Values.Any(x => x.IPAdress == percoController.IPAdress);
+        }
+
+        public override void Dispose()
+        {
+            listener.Close();
         }
 
         public async void StartServer(string listenerPrefix)

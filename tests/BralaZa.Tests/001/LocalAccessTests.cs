@@ -1,0 +1,95 @@
+using System;
+using BralaZa.ACSAgent.Common;
+using BralaZa.ACSAgent.Data;
+using Xunit;
+
+namespace BralaZa.Tests.ACSAgent
+{
+    public class LocalAccessTests
+    {
+        [Fact]
+        public void KeySentOverTcpOpensTurnstileInLocalDbMode()
+        {
+            using (var agent = new AgentRun(CheckAccessMode.LocalDB))
+            {
+                Assert.Empty(agent.Card("123456"));
+
+                agent.SendKey("123456", "123456");
+
+                var opened = Assert.Single(agent.Card("123456"));
+                Assert.Contains("\"direction\":0,\"action\":\"open\"", opened);
+                Assert.Equal("Вход разрешен", agent.LastEvent().Description);
+            }
+        }
+
+        [Fact]
+        public void PassEventUsesTheKeysLastPass()
+        {
+            using (var agent = new AgentRun(CheckAccessMode.LocalDB))
+            {
+                agent.SendKey("777", "777");
+                Assert.Single(agent.Card("777"));
+
+                agent.Pass("777");
+
+                Assert.Empty(agent.Card("777"));
+                Assert.Equal("Вход запрещен", agent.LastEvent().Description);
+            }
+        }
+
+        [Fact]
+        public void ByCheckOpensForTheChequeNumberAndRefusesText()
+        {
+            using (var agent = new AgentRun(CheckAccessMode.ByCheck))
+            {
+                agent.SendKey("00042", "42");
+
+                Assert.Single(agent.Card("00042"));
+                Assert.Empty(agent.Card("abc"));
+                Assert.Equal("abc", agent.LastEvent().Barcode);
+            }
+        }
+
+        [Fact]
+        public void LocalKeyIsRefusedWhenInactiveOutOfDatesOrWithoutPasses()
+        {
+            using (var agent = new AgentRun(CheckAccessMode.LocalDB))
+            {
+                var now = DateTime.Now;
+                SQLiteProvider.AddBarcodeToDB(new BarcodeData { Number = "inactive", DateFrom = now.AddHours(-1), DateTill = now.AddHours(1), PassQty = 1 });
+                SQLiteProvider.AddBarcodeToDB(new BarcodeData { Number = "expired", DateFrom = now.AddHours(-2), DateTill = now.AddHours(-1), IsActive = true, PassQty = 1 });
+                SQLiteProvider.AddBarcodeToDB(new BarcodeData { Number = "later", DateFrom = now.AddHours(1), DateTill = now.AddHours(2), IsActive = true, PassQty = 1 });
+                SQLiteProvider.AddBarcodeToDB(new BarcodeData { Number = "used", DateFrom = now.AddHours(-1), DateTill = now.AddHours(1), IsActive = true, PassQty = 0 });
+
+                foreach (var key in new[] { "inactive", "expired", "later", "used", "unknown" })
+                    Assert.Empty(agent.Card(key));
+
+                SettingsData.Instant.IsMultiplyPass = true;
+                Assert.Single(agent.Card("used"));
+            }
+        }
+
+        [Fact]
+        public void ExitIsOpenToAllWhenTheSettingSaysSo()
+        {
+            using (var agent = new AgentRun(CheckAccessMode.LocalDB, "IsAllowExitToAll", "True"))
+            {
+                Assert.Empty(agent.Card("nobody", 0));
+                Assert.Contains("\"direction\":1,\"action\":\"open\"", Assert.Single(agent.Card("nobody", 1)));
+            }
+        }
+
+        [Fact]
+        public void ControllerAuthenticationAnswersWithTheSaltedPasswordHash()
+        {
+            using (var agent = new AgentRun(CheckAccessMode.LocalDB))
+            {
+                agent.FromController("{\"event\":\"need_auth\",\"need_auth\":{\"salt\":\"abc\"}}");
+
+                // md5("abc" + "secret")
+                Assert.Equal("{\"set\":\"auth\",\"auth\":{\"hash\":\"33e7cb694fb6fb2f848af6774d9ff138\"}}", Assert.Single(agent.Socket.Sent));
+                Assert.True(agent.Provider.GetConnectionconnectionState(agent.Controller));
+            }
+        }
+    }
+}
