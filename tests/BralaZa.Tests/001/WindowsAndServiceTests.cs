@@ -86,20 +86,26 @@ namespace BralaZa.Tests.ACSAgent
         }
 
         [Fact]
-        public void ServiceRunStartsAndStopsTheCommandServer()
+        public void ServiceRunStartsStopsAndStartsAgain()
         {
             var port = TestPorts.Free();
+            var controllersPort = TestPorts.Free();
             AgentRun.Reset();
-            AgentRun.Set("PortForExternalTCPCommands", port.ToString(), "SKDServerIPAdress", "http://127.0.0.1", "SKDServerPort", TestPorts.Free().ToString());
+            AgentRun.Set("PortForExternalTCPCommands", port.ToString(), "SKDServerIPAdress", "http://127.0.0.1", "SKDServerPort", controllersPort.ToString());
             try
             {
                 using (var service = new ACSAgentService())
                 {
-                    Run(service, "OnStart", new object[] { new string[0] });
-                    using (var client = new TcpClient("127.0.0.1", port)) { }
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Run(service, "OnStart", new object[] { new string[0] });
+                        using (new TcpClient("127.0.0.1", port)) { }
+                        using (new TcpClient("127.0.0.1", controllersPort)) { }
 
-                    Run(service, "OnStop", new object[0]);
-                    Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port));
+                        Run(service, "OnStop", new object[0]);
+                        Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port));
+                        Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", controllersPort));
+                    }
                 }
             }
             finally
