@@ -186,16 +186,16 @@ namespace BralaZa.LandeNor.KKMAgent
                 switch (KKMType)
                 {
                     case "АТОЛ":
-                        fPrinter = new ATOLFiscalPrinterManager(port);
+                        fPrinter = new ATOLFiscalPrinterManager(port, FiscalPrinterManagerBase.CashierName);
                         break;
                     case "Азимут":
-                        fPrinter = new AzimuthFiscalPrinterManager(port);
+                        fPrinter = new AzimuthFiscalPrinterManager(port, FiscalPrinterManagerBase.CashierName);
                         break;
                     case "ШТРИХ-М":
-                        fPrinter = new ShtrihFiscalPrinterManager(port);
+                        fPrinter = new ShtrihFiscalPrinterManager(port, FiscalPrinterManagerBase.CashierName);
                         break;
                     case "АТОЛ 10": //Для всех ФР АТОЛ с версией драйвера 10. В настройках ККМ протокол "АТОЛ 10"
-                        fPrinter = new Atol10FiscalPrinterManager(port);
+                        fPrinter = new Atol10FiscalPrinterManager(port, FiscalPrinterManagerBase.CashierName);
                         break;
                     case "AMAN":
                         AddLogMessage("Касса AMAN. Попытка авторизации с логином и паролем по умолчанию");
@@ -869,7 +869,7 @@ namespace BralaZa.LandeNor.KKMAgent
                                 options,
                                 checkRequest.MarkingCode,
                                 checkRequest.SalePrice,
-                                client: _piotHttpClient,
+                                httpClient: _piotHttpClient,
                                 forceOffline: forceOffline
                             ).GetAwaiter().GetResult();
 
@@ -1183,7 +1183,7 @@ namespace BralaZa.LandeNor.KKMAgent
                 if (isNeedToConnectPinpad && (check.CardPayment > 0) && !check.IsReprint)
                 {
                     String transInfo = null;
-                    if (!fAcquiringManager.PayWithChipCard(check.CardPayment, ref transInfo))
+                    if (!fAcquiringManager.PayWithChipCard(check.CardPayment, out transInfo))
                     {
                         AddLogMessage("Ошибка проведения оплат на банковском терминале!", true);
                         ShowNotification("Ошибка проведения оплат на банковском терминале!");
@@ -1369,7 +1369,7 @@ namespace BralaZa.LandeNor.KKMAgent
                 if (buyReturn.PayType == 1 & isNeedToConnectPinpad)
                 {
                     String transInfo = null;
-                    if (!fAcquiringManager.BuyReturn(buyReturn.Price * (decimal)buyReturn.Qty, ref transInfo))
+                    if (!fAcquiringManager.BuyReturn(buyReturn.Price * (decimal)buyReturn.Qty, out transInfo))
                     {
                         AddLogMessage("Ошибка при проведении возврата на банковском терминале!", true);
                         ShowNotification("Ошибка при проведении возврата на банковском терминале!");
@@ -1525,7 +1525,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     try
                     {
                         String operationInfo = null;
-                        if (fAcquiringManager.CloseDay(ref operationInfo))
+                        if (fAcquiringManager.CloseDay(out operationInfo))
                         {
                             fPrinter.PrintNonFiscalDocumentBankCheck(operationInfo);
                         }
