@@ -3,6 +3,7 @@ using NLog.Config;
 using NLog.Targets;
 using System;
 using System.IO;
+using System.Text;
 
 namespace BralaZa.LandeNor.KKMAgent
 {
@@ -61,6 +62,7 @@ namespace BralaZa.LandeNor.KKMAgent
             FileTarget fileNlogTarget = new FileTarget();
             fileNlogTarget.Layout = "${longdate} ${level} ${message} ${exception:format=tostring}";
             fileNlogTarget.FileName = Path.Combine(LogDirectory, $"{DateTime.Now:yyyy-MM-dd}.log");
+            fileNlogTarget.Encoding = Encoding.UTF8;
             fileNlogTarget.KeepFileOpen = true;
             fileNlogTarget.ConcurrentWrites = true;
             fileNlogTarget.Name = "fileLogger";

@@ -1,0 +1,130 @@
+using System.IO;
+using System.Linq;
+using Atol.Drivers10.Fptr;
+using BralaZa.LandeNor.Piot;
+using Xunit;
+
+namespace BralaZa.Tests.KKMAgent
+{
+    /// <summary>The agent's HTTP jobs as the CRM calls them, on the ATOL 10 stand-in.</summary>
+    public class ServerFormTests
+    {
+        const string Sale = "{\"CheckRows\":[{\"GoodsName\":\"Молоко\",\"Price\":100,\"PriceWithDiscount\":90,\"Qty\":2,\"TaxNumber\":1,\"Departament\":1}]," +
+                            "\"CashPayment\":180,\"Transaction_ID\":7,\"CashierName\":\"Иванова\",\"CashierPwd\":\"30\"}";
+        const string Success = "\"success\":true";
+
+        static string Document(AgentHost agent, string title) =>
+            agent.Journals.Documents("atol10.txt").Last(d => d.StartsWith(title));
+
+        [Fact]
+        public void StartWritesTheIniDefaultsAndServesTheEchoRequest()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                Assert.Equal("False", agent.Ini.ReadINI("Default", "IsNeedConfirmOperation"));
+                Assert.Equal("True", agent.Ini.ReadINI("Default", "IsNeedToSendChequeToCustomer"));
+                Assert.Equal(agent.Port.ToString(), agent.Ini.ReadINI("Default", "ServerPort"));
+                Assert.True(File.Exists(LandeNor.KKMAgent.Data.AgentDatabase.DbPath));
+
+                Assert.Equal("echo-42", agent.Get("/hardware/fp/printZReport?x=echo-42"));
+                Assert.DoesNotContain(agent.Journals.Documents("atol10.txt"), d => d.StartsWith("ОТЧЕТ О ЗАКРЫТИИ"));
+            }
+        }
+
+        [Fact]
+        public void PrintCheckPrintsTheReceiptAtTheDiscountedPrice()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                Assert.Contains(Success, agent.Post("/hardware/fp/printCheck", Sale));
+
+                string receipt = Document(agent, "КАССОВЫЙ ЧЕК");
+                Assert.Contains("КАССИР: Иванова", receipt);
+                Assert.Contains("Молоко  90.00 x 2 = 180.00", receipt);
+                Assert.Contains("НАЛИЧНЫМИ: 180.00", receipt);
+            }
+        }
+
+        [Fact]
+        public void TheSameSaleIsNotPrintedTwiceWithinHalfAMinute()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                Assert.Contains(Success, agent.Post("/hardware/fp/printCheck", Sale));
+                Assert.Contains("\"success\":false", agent.Post("/hardware/fp/printCheck", Sale));
+                Assert.Single(agent.Journals.Documents("atol10.txt"), d => d.StartsWith("КАССОВЫЙ ЧЕК"));
+            }
+        }
+
+        [Fact]
+        public void BuyReturnPrintsTheReturnReceipt()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                agent.Post("/hardware/fp/printCheck", Sale);
+                Assert.Contains(Success, agent.Post("/hardware/fp/buyReturn",
+                    "{\"ProductName\":\"Хлеб\",\"Price\":40,\"Qty\":2,\"PayType\":0,\"CashierName\":\"Петров\",\"CashierPwd\":\"1\"}"));
+
+                string receipt = Document(agent, "КАССОВЫЙ ЧЕК");
+                Assert.Contains("ВОЗВРАТ ПРИХОДА", receipt);
+                Assert.Equal(100m, Fptr.Device.Cash);
+                Assert.Contains("Хлеб  40.00 x 2 = 80.00", receipt);
+                Assert.Contains("КАССИР: Петров", receipt);
+            }
+        }
+
+        [Fact]
+        public void InsertAndRemoveCashMoveTheDrawer()
+        {
+            using (var agent = AgentHost.Start(configure: ini =>
+            {
+                ini.Write("Default", "CashierName", "Сидоров");
+                ini.Write("Default", "CashierPwd", "5");
+            }))
+            {
+                Assert.Contains(Success, agent.Post("/hardware/fp/insertCash", "{\"Sum\":1000}"));
+                Assert.Contains(Success, agent.Post("/hardware/fp/removeCash", "{\"Sum\":300,\"CashierName\":\"Петров\"}"));
+
+                Assert.Contains("КАССИР: Сидоров", Document(agent, "ВНЕСЕНИЕ"));
+                Assert.Contains("СУММА: 300.00", Document(agent, "ВЫПЛАТА"));
+                Assert.Equal(700m, Fptr.Device.Cash);
+            }
+        }
+
+        [Fact]
+        public void RemovingMoreCashThanTheDrawerHoldsFails()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                Assert.Contains("\"success\":false", agent.Post("/hardware/fp/removeCash", "{\"Sum\":300,\"CashierName\":\"Петров\"}"));
+                Assert.DoesNotContain(agent.Journals.Documents("atol10.txt"), d => d.StartsWith("ВЫПЛАТА"));
+            }
+        }
+
+        [Fact]
+        public void XAndZReportsArePrintedAndZClosesTheShift()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                agent.Post("/hardware/fp/printCheck", Sale);
+                Assert.Equal("SUCC", agent.Get("/hardware/fp/printXReport"));
+                Assert.Contains("ПРИХОД: 180.00", Document(agent, "X-ОТЧЕТ"));
+
+                Assert.Equal("SUCC", agent.Get("/hardware/fp/printZReport"));
+                Assert.Contains("ПРИХОД: 180.00", Document(agent, "ОТЧЕТ О ЗАКРЫТИИ СМЕНЫ"));
+                Assert.False(Fptr.Device.ShiftOpen);
+            }
+        }
+
+        [Fact]
+        public void ResetEmergencyTurnsTheEmergencyModeOff()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                EmergencyState.Enable();
+                Assert.Contains(Success, agent.Post("/hardware/piot/resetEmergency", ""));
+                Assert.False(EmergencyState.IsEmergency);
+            }
+        }
+    }
+}
