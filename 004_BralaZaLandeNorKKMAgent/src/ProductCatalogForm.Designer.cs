@@ -24,6 +24,7 @@ namespace BralaZa.LandeNor.KKMAgent
             this.colDefaultPrice = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colIsMarked = new System.Windows.Forms.DataGridViewCheckBoxColumn();
             this.colPaymentItemSign = new System.Windows.Forms.DataGridViewComboBoxColumn();
+            this.addBtn = new System.Windows.Forms.Button();
             this.saveBtn = new System.Windows.Forms.Button();
             this.closeBtn = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.productsGrid)).BeginInit();
@@ -44,6 +45,7 @@ namespace BralaZa.LandeNor.KKMAgent
             this.productsGrid.Location = new System.Drawing.Point(12, 12);
             this.productsGrid.Name = "productsGrid";
             this.productsGrid.Size = new System.Drawing.Size(876, 480);
+            this.productsGrid.AllowUserToAddRows = false;
             // 
             // colGtin
             // 
@@ -82,6 +84,14 @@ namespace BralaZa.LandeNor.KKMAgent
             this.colPaymentItemSign.HeaderText = "Признак предмета расчета";
             this.colPaymentItemSign.Name = "colPaymentItemSign";
             // 
+            // addBtn
+            // 
+            this.addBtn.Location = new System.Drawing.Point(12, 510);
+            this.addBtn.Name = "addBtn";
+            this.addBtn.Size = new System.Drawing.Size(200, 32);
+            this.addBtn.Text = "Добавить";
+            this.addBtn.Click += new System.EventHandler(this.addBtn_Click);
+            // 
             // saveBtn
             // 
             this.saveBtn.Location = new System.Drawing.Point(482, 510);
@@ -102,6 +112,7 @@ namespace BralaZa.LandeNor.KKMAgent
             // 
             this.ClientSize = new System.Drawing.Size(900, 560);
             this.Controls.Add(this.productsGrid);
+            this.Controls.Add(this.addBtn);
             this.Controls.Add(this.saveBtn);
             this.Controls.Add(this.closeBtn);
             this.Name = "ProductCatalogForm";
@@ -120,6 +131,7 @@ namespace BralaZa.LandeNor.KKMAgent
         private System.Windows.Forms.DataGridViewTextBoxColumn colDefaultPrice;
         private System.Windows.Forms.DataGridViewCheckBoxColumn colIsMarked;
         private System.Windows.Forms.DataGridViewComboBoxColumn colPaymentItemSign;
+        private System.Windows.Forms.Button addBtn;
         private System.Windows.Forms.Button saveBtn;
         private System.Windows.Forms.Button closeBtn;
     }

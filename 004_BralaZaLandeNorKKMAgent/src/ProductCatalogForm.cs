@@ -47,6 +47,11 @@ namespace BralaZa.LandeNor.KKMAgent
             productsGrid.DataSource = products;
         }
 
+        private void addBtn_Click(object sender, EventArgs e)
+        {
+            products.AddNew();
+        }
+
         private void saveBtn_Click(object sender, EventArgs e)
         {
             productsGrid.EndEdit();

@@ -27,6 +27,7 @@ namespace BralaZa.LandeNor.KKMAgent
             this.colLogin = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colPassword = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colPasswordInFitness = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.addCashierBtn = new System.Windows.Forms.Button();
             this.okBtn = new System.Windows.Forms.Button();
             this.cancelBtn = new System.Windows.Forms.Button();
             this.serverPortTextBox = new System.Windows.Forms.TextBox();
@@ -137,11 +138,13 @@ namespace BralaZa.LandeNor.KKMAgent
             // cashiersTabPage
             // 
             this.cashiersTabPage.Controls.Add(this.cashiersGrid);
+            this.cashiersTabPage.Controls.Add(this.addCashierBtn);
             this.cashiersTabPage.Name = "cashiersTabPage";
             this.cashiersTabPage.Text = "Кассиры AMAN";
             // 
             // cashiersGrid
             // 
+            this.cashiersGrid.AllowUserToAddRows = false;
             this.cashiersGrid.AutoGenerateColumns = false;
             this.cashiersGrid.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
             this.cashiersGrid.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
@@ -457,6 +460,14 @@ namespace BralaZa.LandeNor.KKMAgent
             this.restoreMissingGSBeforeAI93CheckBox.Name = "restoreMissingGSBeforeAI93CheckBox";
             this.restoreMissingGSBeforeAI93CheckBox.Tag = "RestoreMissingGSBeforeAI93";
             // 
+            // addCashierBtn
+            // 
+            this.addCashierBtn.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.addCashierBtn.Name = "addCashierBtn";
+            this.addCashierBtn.Size = new System.Drawing.Size(592, 32);
+            this.addCashierBtn.Text = "Добавить кассира";
+            this.addCashierBtn.Click += new System.EventHandler(this.addCashierBtn_Click);
+            // 
             // okBtn
             // 
             this.okBtn.Location = new System.Drawing.Point(376, 484);
@@ -502,6 +513,7 @@ namespace BralaZa.LandeNor.KKMAgent
         private System.Windows.Forms.DataGridViewTextBoxColumn colLogin;
         private System.Windows.Forms.DataGridViewTextBoxColumn colPassword;
         private System.Windows.Forms.DataGridViewTextBoxColumn colPasswordInFitness;
+        private System.Windows.Forms.Button addCashierBtn;
         private System.Windows.Forms.Button okBtn;
         private System.Windows.Forms.Button cancelBtn;
         private System.Windows.Forms.TextBox serverPortTextBox;

@@ -55,6 +55,11 @@ namespace BralaZa.LandeNor.KKMAgent
             }
         }
 
+        private void addCashierBtn_Click(object sender, EventArgs e)
+        {
+            cashiers.AddNew();
+        }
+
         private void okBtn_Click(object sender, EventArgs e)
         {
             if (!int.TryParse(serverPortTextBox.Text, out _))

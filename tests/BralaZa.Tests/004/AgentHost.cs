@@ -35,6 +35,7 @@ namespace BralaZa.Tests.KKMAgent
 
         readonly string previousDirectory = Environment.CurrentDirectory;
         readonly List<KeyValuePair<Type, Action<Form>>> dialogHandlers = new List<KeyValuePair<Type, Action<Form>>>();
+        readonly List<Exception> dialogErrors = new List<Exception>();
         readonly ManualResetEventSlim created = new ManualResetEventSlim();
         Thread uiThread;
         Exception startError;
@@ -152,7 +153,20 @@ namespace BralaZa.Tests.KKMAgent
         public void OnDialog<T>(Action<T> handler) where T : Form
         {
             lock (dialogHandlers)
-                dialogHandlers.Add(new KeyValuePair<Type, Action<Form>>(typeof(T), f => handler((T)f)));
+                dialogHandlers.Add(new KeyValuePair<Type, Action<Form>>(typeof(T), f =>
+                {
+                    try
+                    {
+                        handler((T)f);
+                    }
+                    catch (Exception ex)
+                    {
+                        // Kept for the test thread (ThrowDialogErrors); the dialog is closed so the agent goes on.
+                        lock (dialogErrors)
+                            dialogErrors.Add(ex);
+                        f.DialogResult = DialogResult.Cancel;
+                    }
+                }));
         }
 
         /// <summary>Answers the next message box shown on the UI thread; its text goes to <paramref name="seen"/>.</summary>
@@ -169,6 +183,21 @@ namespace BralaZa.Tests.KKMAgent
         public void ClickMenu(string menuItemField)
         {
             Invoke(() => Field<ToolStripMenuItem>(Form, menuItemField).PerformClick());
+            ThrowDialogErrors();
+        }
+
+        /// <summary>Rethrows on the test thread what a dialog handler threw (ClickMenu and Dispose call it).</summary>
+        public void ThrowDialogErrors()
+        {
+            lock (dialogErrors)
+            {
+                if (dialogErrors.Count > 0)
+                {
+                    var error = new AggregateException(dialogErrors);
+                    dialogErrors.Clear();
+                    throw error;
+                }
+            }
         }
 
         /// <summary>A (private) field of a form or other object, e.g. a control of a dialog.</summary>
@@ -209,7 +238,11 @@ namespace BralaZa.Tests.KKMAgent
                         dialogHandlers.RemoveAt(index);
                     }
                 }
-                handler?.Invoke(open);
+                // A dialog shown by the HTTP server's thread belongs to that thread.
+                if (handler != null && open.InvokeRequired)
+                    open.BeginInvoke(new Action(() => handler(open)));
+                else
+                    handler?.Invoke(open);
             }
         }
 
@@ -233,6 +266,8 @@ namespace BralaZa.Tests.KKMAgent
         {
             if (Form != null && uiThread.IsAlive)
             {
+                lock (dialogHandlers)
+                    dialogHandlers.Clear();
                 AnswerMessageBox(DialogResult.Yes);
                 try
                 {
