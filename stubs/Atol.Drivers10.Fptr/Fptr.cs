@@ -4,7 +4,9 @@
 // block to a journal file.
 // Journal: Fptr.JournalPath; by default the environment variable ATOL10_JOURNAL, else
 // atol10-journal.txt beside this assembly. Fptr.Device is the register (tests may set PaperPresent or
-// ShiftOpenedAt, or replace it with a new KktState to start afresh).
+// ShiftOpenedAt, or replace it with a new KktState to start afresh). A marking code passes the register's
+// check when it has the form 01<14 digits>21<serial> and has not been sold already; a closed shift is
+// opened by the first fiscal document, as the register does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -448,7 +450,7 @@ namespace Atol.Drivers10.Fptr
             sb.AppendLine(string.Format("ДОК: {0}  СМЕНА: {1}  КАССИР: {2}  {3:dd.MM.yyyy HH:mm:ss}", D.DocumentNumber, D.ShiftNumber, D.Cashier, DateTime.Now));
             foreach (var line in lines) sb.AppendLine(line);
             sb.AppendLine();
-            File.AppendAllText(JournalPath, sb.ToString(), Encoding.UTF8);
+            File.AppendAllText(JournalPath, sb.ToString(), new UTF8Encoding(false));
         }
 
         static string Money(decimal value) => value.ToString("0.00", CultureInfo.InvariantCulture);
