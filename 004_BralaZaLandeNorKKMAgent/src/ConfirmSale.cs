@@ -1,18 +1,20 @@
 using BralaZa.LandeNor.Hardware.Common;
 using System;
 using System.Text;
-using System.Windows.Forms;
 
 namespace BralaZa.LandeNor.KKMAgent
 {
     /// <summary>
-    /// Подтверждение оператором печати чека продажи (настройка IsNeedConfirmOperation): OK - печатать, Отмена - отказ.
+    /// Подтверждение оператором печати чека продажи.
     /// </summary>
-    public partial class ConfirmSale : Form
+    public class ConfirmSale : ConfirmDocumentForm
     {
-        public ConfirmSale(FiscalCheck check)
+        public ConfirmSale(FiscalCheck check) : base("Подтверждение продажи", Describe(check))
         {
-            InitializeComponent();
+        }
+
+        private static string Describe(FiscalCheck check)
+        {
             var text = new StringBuilder();
             decimal total = 0;
             foreach (CheckRow row in check.CheckRows)
@@ -29,7 +31,7 @@ namespace BralaZa.LandeNor.KKMAgent
             text.AppendLine(String.Format("Картой: {0:0.00}", check.CardPayment));
             if (!String.IsNullOrEmpty(check.ClientName))
                 text.AppendLine("Клиент: " + check.ClientName);
-            documentTextBox.Text = text.ToString();
+            return text.ToString();
         }
     }
 }

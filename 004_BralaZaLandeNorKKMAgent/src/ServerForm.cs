@@ -1167,7 +1167,7 @@ namespace BralaZa.LandeNor.KKMAgent
                 if (Boolean.Parse(IniFile.ReadINI("Default", "IsNeedConfirmOperation")))
                 {
                     ConfirmSale confirmSale = new ConfirmSale(check);
-                    if (confirmSale.ShowDialog() == DialogResult.Cancel)
+                    if ((DialogResult)this.Invoke(new Func<DialogResult>(confirmSale.ShowDialog)) == DialogResult.Cancel)
                     {
                         AddLogMessage("Отменено оператором!", true);
                         ShowNotification("Отменено оператором!");
@@ -1358,7 +1358,7 @@ namespace BralaZa.LandeNor.KKMAgent
                 if (Boolean.Parse(IniFile.ReadINI("Default", "IsNeedConfirmOperation")))
                 {
                     ConfirmBuyReturn confirmBuyReturn = new ConfirmBuyReturn(buyReturn);
-                    if (confirmBuyReturn.ShowDialog() == DialogResult.Cancel)
+                    if ((DialogResult)this.Invoke(new Func<DialogResult>(confirmBuyReturn.ShowDialog)) == DialogResult.Cancel)
                     {
                         AddLogMessage("Отменено оператором!", true);
                         ShowNotification("Отменено оператором!");
@@ -1653,6 +1653,15 @@ namespace BralaZa.LandeNor.KKMAgent
 
         private void ShowNotification(String message, Boolean isError = false)
         {
+            if (this.InvokeRequired)
+            {
+                try
+                {
+                    this.BeginInvoke(new Action(() => ShowNotification(message, isError)));
+                }
+                catch (Exception) { }
+                return;
+            }
             notifyIcon1.BalloonTipText = message;
             if (!isError)
             {

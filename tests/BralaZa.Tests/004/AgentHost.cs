@@ -285,6 +285,10 @@ namespace BralaZa.Tests.KKMAgent
                 if (!uiThread.Join(TimeSpan.FromSeconds(20)))
                     throw new TimeoutException("ServerForm did not close");
             }
+            // Mono's GDI+ is not safe against fonts finalized while other threads draw: the window's
+            // leftovers are finalized now, while nothing else runs.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Environment.CurrentDirectory = previousDirectory;
             ServerForm.Cashiers.Clear();
             Journals.Dispose();

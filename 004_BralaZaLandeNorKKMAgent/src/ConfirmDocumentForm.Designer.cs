@@ -1,6 +1,6 @@
 namespace BralaZa.LandeNor.KKMAgent
 {
-    partial class ConfirmBuyReturn
+    partial class ConfirmDocumentForm
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -50,7 +50,7 @@ namespace BralaZa.LandeNor.KKMAgent
             this.cancelBtn.TabIndex = 2;
             this.cancelBtn.Text = "Отмена";
             // 
-            // ConfirmBuyReturn
+            // ConfirmDocumentForm
             // 
             this.AcceptButton = this.okBtn;
             this.CancelButton = this.cancelBtn;
@@ -61,9 +61,8 @@ namespace BralaZa.LandeNor.KKMAgent
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = "ConfirmBuyReturn";
+            this.Name = "ConfirmDocumentForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "Подтверждение возврата";
             this.TopMost = true;
             this.ResumeLayout(false);
             this.PerformLayout();
