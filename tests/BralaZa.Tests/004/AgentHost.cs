@@ -16,10 +16,12 @@ namespace BralaZa.Tests.KKMAgent
 {
     /// <summary>
     /// Runs the cash-register agent's main window (ServerForm, created directly, behind the licence) on an
-    /// STA thread in a temp working folder with its own config.ini, the device stand-ins' journals in
-    /// that folder (Journals), and the HTTP server on a free loopback port. Tests talk to it as the CRM
-    /// does (Post/Get) and run code on its UI thread (Invoke). Dispose closes the window as a user does
-    /// (answering its "are you sure" question) and removes the folder and the agent's database.
+    /// STA thread with a temp working folder as the current folder (config.ini, users.txt, products.json),
+    /// fresh device stand-ins with their journals (Journals, issue 2's DeviceJournals), a fresh agent
+    /// database (agent.db beside the test assembly) and the HTTP server on a free loopback port. Tests
+    /// talk to it as the CRM does (Post/Get), run code on its UI thread (Invoke) and handle the dialogs
+    /// it opens (OnDialog, AnswerMessageBox). Dispose closes the window as a user does (answering its
+    /// "are you sure" question) and removes the folder, the journals and the database.
     /// </summary>
     public sealed class AgentHost : IDisposable
     {
