@@ -61,7 +61,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         /// <param name="portName">Используется только для физических ФР подключеных к компьютеру, для
         /// сетевых ФР можно передавать пустую строку</param>
         /// <param name="cashierName"></param>
-        public Atol10FiscalPrinterManager(string portName, string cashierName)
+        public Atol10FiscalPrinterManager(string portName, string cashierName = null)
         {
             HardwareLog.Logger.Info("Драйвер Атол v10. Создаем драйвер фискальника.");
             HardwareLog.Logger.Info("Драйвер Атол v10. Выполняем подключение к ФР. Порт: {0}", portName);
@@ -444,6 +444,46 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 CloseConnection();
             }
+        }
+
+        public override void SetCashierName(string cashierName)
+        {
+            SetCashierNameAndPassword(cashierName, "");
+        }
+
+        public override void PrintFiscalDocument(FiscalCheck check, int password)
+        {
+            PrintFiscalDocument(check);
+        }
+
+        public override void ReleaseDevice()
+        {
+            Dispose();
+        }
+
+        public override List<string> GetDeviceList()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetCheckHeader(List<string> headerLines, bool printBorder)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetCheckFooter(List<string> footerLines)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetDepartaments(List<Departament> deps)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetArts(List<Art> arts, int DepNum)
+        {
+            throw new NotSupportedException();
         }
 
         /// <summary>
