@@ -56,9 +56,17 @@ static void save_state(void)
     fclose(f);
 }
 
+/* A journal without a state file is a new device: closed shift, empty drawer, nothing set. */
 static void load_state(void)
 {
     char path[1100];
+    shift_open = sales = 0;
+    shift_no = doc_no = 1;
+    cash = sales_sum = in_sum = out_sum = 0;
+    opname[0] = 0;
+    memset(header, 0, sizeof header);
+    memset(tail, 0, sizeof tail);
+    memset(dept, 0, sizeof dept);
     state_file(path);
     FILE *f = fopen(path, "r");
     if (!f) return;
