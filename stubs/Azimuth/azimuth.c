@@ -2,8 +2,9 @@
  * Not the vendor's library: only the calls the manager makes. It keeps the shift, the open
  * document, the sums and the cash in the drawer, answers with the manager's error codes when the
  * state does not allow a call, and appends each printed document as text to a journal file
- * ($AZIMUTH_JOURNAL, default azimuth-journal.txt in the current folder). The device's memory
- * (shift, counters, cash, cashier) lives in "<journal>.state", so it outlasts a restart.
+ * ($AZIMUTH_JOURNAL, default azimuth-journal.txt in the current folder). The shift, counters, cash
+ * and cashier live in "<journal>.state", so they outlast a restart; header, footer and sections
+ * last while the library is loaded.
  * Amounts are in hundredths, quantities in thousandths, strings UTF-8 (Mono's LPStr). */
 #include <stdarg.h>
 #include <stdio.h>
