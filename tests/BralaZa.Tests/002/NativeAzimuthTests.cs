@@ -11,13 +11,12 @@ namespace BralaZa.Tests.Hardware
     /// <summary>AzimuthFiscalPrinterManager on the Azimuth.dll stand-in (stubs/Azimuth); results read from its journal.</summary>
     public class NativeAzimuthTests : IDisposable
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "bralaza-azimuth-" + Guid.NewGuid().ToString("N"));
+        readonly DeviceJournals journals = new DeviceJournals();
         readonly AzimuthFiscalPrinterManager printer;
 
         public NativeAzimuthTests()
         {
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("AZIMUTH_JOURNAL", Path.Combine(folder, "azimuth.txt"));
+            Environment.SetEnvironmentVariable("AZIMUTH_JOURNAL", Path.Combine(journals.Folder, "azimuth.txt"));
             printer = new AzimuthFiscalPrinterManager("COM3", "Петрова");
         }
 
@@ -25,14 +24,10 @@ namespace BralaZa.Tests.Hardware
         {
             printer.ReleaseDevice();
             Environment.SetEnvironmentVariable("AZIMUTH_JOURNAL", null);
-            Directory.Delete(folder, true);
+            journals.Dispose();
         }
 
-        string[] Documents()
-        {
-            string path = Path.Combine(folder, "azimuth.txt");
-            return File.Exists(path) ? File.ReadAllText(path).Split(new[] { "==== " }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
-        }
+        string[] Documents() => journals.Documents("azimuth.txt");
 
         static FiscalCheck Sale(decimal cash, params CheckRow[] rows) =>
             new FiscalCheck { CashPayment = cash, PayType = 0, CheckRows = rows.ToList() };
