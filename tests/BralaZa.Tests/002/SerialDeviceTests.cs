@@ -19,7 +19,7 @@ namespace BralaZa.Tests.Hardware
             if (!SerialPty.InChild(GetType())) return;
             using (var pty = new SerialPty())
             {
-                // Disposed by its class: through IDisposable a display only stops its clearing thread.
+                // Disposed through the class: its IDisposable.Dispose only stops the clearing thread, the port stays open.
                 var display = new GigatekDisplayManager(pty.Port);
                 display.CLS();
                 display.DisplayMessage(CursorPosition.TopRightCorner, "Привет");
