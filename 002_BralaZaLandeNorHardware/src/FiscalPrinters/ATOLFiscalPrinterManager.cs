@@ -19,7 +19,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         /// Every device member is later reached by name through InvokeMember. A misspelled member
         /// name therefore fails only at run time.
         /// </summary>
-        public ATOLFiscalPrinterManager(string portName, string cashierName = null)
+        public ATOLFiscalPrinterManager(string portName, string cashierName)
         {
             HardwareLog.Logger.Info("Фискальник Атол. Создаем драйвер фискальника.");
             // _printer is always null at this point in a new instance, so this block always runs.

@@ -61,7 +61,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         /// <param name="portName">Используется только для физических ФР подключеных к компьютеру, для
         /// сетевых ФР можно передавать пустую строку</param>
         /// <param name="cashierName"></param>
-        public Atol10FiscalPrinterManager(string portName, string cashierName = null)
+        public Atol10FiscalPrinterManager(string portName, string cashierName)
         {
             HardwareLog.Logger.Info("Драйвер Атол v10. Создаем драйвер фискальника.");
             HardwareLog.Logger.Info("Драйвер Атол v10. Выполняем подключение к ФР. Порт: {0}", portName);

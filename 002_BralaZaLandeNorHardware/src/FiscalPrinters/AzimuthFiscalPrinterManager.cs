@@ -265,7 +265,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         /// </summary>
         /// <param name="portName">Порт подключения </param>
         /// <param name="cashierName">Имя администратора устройства</param>
-        public AzimuthFiscalPrinterManager(string portName, string cashierName = null)
+        public AzimuthFiscalPrinterManager(string portName, string cashierName)
         {
             Exception _connectToDEviceEx = null;
             HardwareLog.Logger.Info("Фискальник Азимут. Конструктор");

@@ -32,7 +32,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         /// The portName and cashierName arguments are not used; the port is always set to 3 and the
         /// device is searched for before connecting.
         /// </summary>
-        public ShtrihFiscalPrinterManager(string portName, string cashierName = null)
+        public ShtrihFiscalPrinterManager(string portName, string cashierName)
         {
             try
             {

@@ -14,7 +14,7 @@ namespace BralaZa.Tests.Hardware
         // The manager turns the escaped group separator into the real one.
         const string Code = "0104600000000017215abcdefg\\u001d93abcd";
         readonly DeviceJournals journals = new DeviceJournals();
-        readonly Atol10FiscalPrinterManager printer = new Atol10FiscalPrinterManager("");
+        readonly Atol10FiscalPrinterManager printer = new Atol10FiscalPrinterManager("", null);
 
         public void Dispose()
         {

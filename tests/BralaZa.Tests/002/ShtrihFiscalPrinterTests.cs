@@ -19,7 +19,7 @@ namespace BralaZa.Tests.Hardware
         {
             DrvFRClass.Device.ShiftOpen = true;
             DrvFRClass.Device.ShiftOpenedAt = DateTime.Now;
-            return printer = new ShtrihFiscalPrinterManager("COM3");
+            return printer = new ShtrihFiscalPrinterManager("COM3", null);
         }
 
         public void Dispose()
@@ -43,7 +43,7 @@ namespace BralaZa.Tests.Hardware
         [Fact]
         public void ConstructorOpensAClosedShift()
         {
-            printer = new ShtrihFiscalPrinterManager("COM3");
+            printer = new ShtrihFiscalPrinterManager("COM3", null);
 
             Assert.True(printer.DayOpened());
             Assert.StartsWith("ОТКРЫТИЕ СМЕНЫ", journals.Documents("shtrih.txt").Single());
