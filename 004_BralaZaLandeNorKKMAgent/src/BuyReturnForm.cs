@@ -155,6 +155,7 @@ namespace BralaZa.LandeNor.KKMAgent
             BuyReturn.Qty = (double)qtyNumericUpDown.Value;
             BuyReturn.MarkingCode = markingCodeTextBox.Text.Trim();
             BuyReturn.ClientName = clientNameTextBox.Text.Trim();
+            BuyReturn.IsNeedToPrint = true;
 
             // 0 is cash, 1 is card.
             BuyReturn.PayType = cashRadioButton.Checked ? 0 : 1;

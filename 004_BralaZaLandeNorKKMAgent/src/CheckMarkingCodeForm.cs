@@ -64,7 +64,7 @@ namespace BralaZa.LandeNor.KKMAgent {
                 // Built by hand, so every string value must pass through EscapeJson; the product
                 // group needs no escaping because it is only ever null or a parsed int.
                 var json = "{" +
-                    "\"MarkingCode\":\"" + EscapeJson(markingCode) + "\"," +
+                    "\"markingCode\":\"" + EscapeJson(markingCode) + "\"," +
                     "\"ProductGroup\":" + productGroup +
                 "}";
 

@@ -349,6 +349,7 @@ namespace BralaZa.LandeNor.KKMAgent
                 GoodsName = _selectedProduct.Name,
                 CountUnit = _selectedProduct.Unit,
                 Qty = (double)qtyNumericUpDown.Value,
+                Price = salePrice,
                 PriceWithDiscount = salePrice,
                 MarkingCode = markingCode,
                 Departament = 1,
@@ -417,6 +418,9 @@ namespace BralaZa.LandeNor.KKMAgent
                 CardPayment = ParseDecimalSafe(cardPaymentTextBox.Text),
                 ClientName = clientName,
                 IsOfflineSale = true,
+                IsNeedToPrint = true,
+                CashierName = _iniFile?.ReadINI("Default", "CashierName"),
+                CashierPwd = _iniFile?.ReadINI("Default", "CashierPwd"),
                 CustomerPhone = clientPhoneTextBox.Text.Trim()
             };
 
