@@ -864,14 +864,16 @@ namespace BralaZa.LandeNor.KKMAgent
                             Token = TspiotToken
                         };
                         
+                        // On the thread pool: under Mono this thread has the window's synchronization context
+                        // (from the balloon tips), and the window may be waiting for this very answer.
                         var result =
-                            Helper.CheckMarkingCodeAsync(
+                            System.Threading.Tasks.Task.Run(() => Helper.CheckMarkingCodeAsync(
                                 options,
                                 checkRequest.MarkingCode,
                                 checkRequest.SalePrice,
                                 httpClient: _piotHttpClient,
                                 forceOffline: forceOffline
-                            ).GetAwaiter().GetResult();
+                            )).GetAwaiter().GetResult();
 
                             int processingMode =
                                 result.IsEmergency
