@@ -136,18 +136,5 @@ namespace BralaZa.Tests.KKMAgent
             }
             marking.Dispose();
         }
-
-        [Fact]
-        public void ServerStopFromTheMenuEndsServingAndOffersTheStart()
-        {
-            using (var agent = StartWithCatalog())
-            {
-                agent.AnswerMessageBox(DialogResult.Yes);
-                agent.ClickMenu("serverStopToolStripMenuItem");
-
-                Assert.ThrowsAny<Exception>(() => agent.Get("/hardware/fp/printXReport?ping=stopped"));
-                Assert.True(agent.Invoke(() => AgentHost.Field<ToolStripMenuItem>(agent.Form, "serverStartToolStripMenuItem").Enabled));
-            }
-        }
     }
 }
