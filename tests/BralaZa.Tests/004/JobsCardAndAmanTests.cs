@@ -116,13 +116,13 @@ namespace BralaZa.Tests.KKMAgent
                         Assert.Contains("==== ИЗЪЯТИЕ ====", journal);
                         Assert.Contains("ВОЗВРАТЫ: 200.00", journal);
                     }
-                    File.Delete(aman.JournalPath);
                 }
             }
             finally
             {
                 settings.Remove("AMAN_URL");
                 File.Delete(dataFile);
+                File.Delete(dataFile + ".journal.txt");
             }
         }
     }

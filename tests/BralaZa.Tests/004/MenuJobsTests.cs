@@ -32,7 +32,7 @@ namespace BralaZa.Tests.KKMAgent
         [Fact]
         public void MenuSaleChecksTheMarkedItemPrintsThePaperReceiptAndStoresTheOfflineSale()
         {
-            var marking = new MarkingJobsTests();
+            using (var marking = new MarkingJobsTests())
             using (marking.StartTspiot())
             using (var agent = StartWithCatalog(marking.Prefix))
             {
@@ -71,7 +71,6 @@ namespace BralaZa.Tests.KKMAgent
                 });
                 agent.ClickMenu("offlineSalesToolStripMenuItem");
             }
-            marking.Dispose();
         }
 
         [Fact]
@@ -117,7 +116,7 @@ namespace BralaZa.Tests.KKMAgent
         [Fact]
         public void MarkingCodeCheckFormGetsTheAgentsTspiotAnswer()
         {
-            var marking = new MarkingJobsTests();
+            using (var marking = new MarkingJobsTests())
             using (marking.StartTspiot())
             using (var agent = StartWithCatalog(marking.Prefix))
             {
@@ -134,7 +133,6 @@ namespace BralaZa.Tests.KKMAgent
                 Assert.Contains("\"success\":true", result);
                 Assert.Contains("\"mode\":\"ONLINE\"", result);
             }
-            marking.Dispose();
         }
     }
 }
