@@ -864,8 +864,8 @@ namespace BralaZa.LandeNor.KKMAgent
                             Token = TspiotToken
                         };
                         
-                        // On the thread pool: under Mono this thread has the window's synchronization context
-                        // (from the balloon tips), and the window may be waiting for this very answer.
+                        // On the thread pool: under Mono a window this thread has shown (a message box) gives it the
+                        // window's synchronization context, and the window may be waiting for this very answer.
                         var result =
                             System.Threading.Tasks.Task.Run(() => Helper.CheckMarkingCodeAsync(
                                 options,
