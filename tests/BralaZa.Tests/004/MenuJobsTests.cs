@@ -134,5 +134,18 @@ namespace BralaZa.Tests.KKMAgent
                 Assert.Contains("\"mode\":\"ONLINE\"", result);
             }
         }
+
+        [Fact]
+        public void ServerStopFromTheMenuEndsServingAndOffersTheStart()
+        {
+            using (var agent = StartWithCatalog())
+            {
+                agent.AnswerMessageBox(DialogResult.Yes);
+                agent.ClickMenu("serverStopToolStripMenuItem");
+
+                Assert.ThrowsAny<Exception>(() => agent.Get("/hardware/fp/printXReport?ping=stopped"));
+                Assert.True(agent.Invoke(() => AgentHost.Field<ToolStripMenuItem>(agent.Form, "serverStartToolStripMenuItem").Enabled));
+            }
+        }
     }
 }
