@@ -101,7 +101,8 @@ namespace BralaZa.Tests.KKMAgent
             uiThread.Start();
         }
 
-        void WaitUntilServing()
+        /// <summary>Waits until the agent answers its echo request.</summary>
+        public void WaitUntilServing()
         {
             if (!created.Wait(TimeSpan.FromSeconds(30)) || startError != null)
                 throw new InvalidOperationException("ServerForm was not created", startError);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using BralaZa.LandeNor.Hardware.Common;
 using BralaZa.LandeNor.KKMAgent;
@@ -136,7 +137,7 @@ namespace BralaZa.Tests.KKMAgent
         }
 
         [Fact]
-        public void ServerStopFromTheMenuEndsServingAndOffersTheStart()
+        public void ServerStopAndStartFromTheMenu()
         {
             using (var agent = StartWithCatalog())
             {
@@ -145,6 +146,13 @@ namespace BralaZa.Tests.KKMAgent
 
                 Assert.ThrowsAny<Exception>(() => agent.Get("/hardware/fp/printXReport?ping=stopped"));
                 Assert.True(agent.Invoke(() => AgentHost.Field<ToolStripMenuItem>(agent.Form, "serverStartToolStripMenuItem").Enabled));
+
+                // Mono lists the port's TIME_WAIT sockets as listeners, and StartServer refuses a listed port.
+                var deadline = DateTime.Now.AddSeconds(120);
+                while (IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == agent.Port) && DateTime.Now < deadline)
+                    System.Threading.Thread.Sleep(500);
+                agent.ClickMenu("serverStartToolStripMenuItem");
+                agent.WaitUntilServing();
             }
         }
     }
