@@ -450,7 +450,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
                             if (!String.IsNullOrEmpty(checkObj.CustomerEmailOrPhone) && 
                                 fPrinter is Atol10FiscalPrinterManager && Boolean.Parse(IniFile.ReadINI("Default", "IsNeedToSendChequeToCustomer")) &&
-                                MessageBox.Show(@"В продаже указан телефон/email клиента. Ему будет отправлен электронный чек. Требуется ли печать чека?", "Печать чека", MessageBoxButtons.YesNo) == DialogResult.No)
+                                (DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show(@"В продаже указан телефон/email клиента. Ему будет отправлен электронный чек. Требуется ли печать чека?", "Печать чека", MessageBoxButtons.YesNo))) == DialogResult.No)
                             {
                                 checkObj.IsNeedToPrint = false;
                             }
@@ -864,7 +864,7 @@ namespace BralaZa.LandeNor.KKMAgent
                             Token = TspiotToken
                         };
                         
-                        // On the thread pool: under Mono a window this thread has shown (a message box) gives it the
+                        // On the thread pool: under Mono a window this thread has created (a confirmation form) gives it the
                         // window's synchronization context, and the window may be waiting for this very answer.
                         var result =
                             System.Threading.Tasks.Task.Run(() => Helper.CheckMarkingCodeAsync(
@@ -1444,7 +1444,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
                 if (Boolean.Parse(IniFile.ReadINI("Default", "IsNeedConfirmOperation")))
                 {
-                    DialogResult answer = MessageBox.Show(String.Format("Поступила команда на печать чека внесения на сумму: {0:C}. Продолжить?", insert.Sum), String.Empty, MessageBoxButtons.OKCancel);
+                    DialogResult answer = (DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show(String.Format("Поступила команда на печать чека внесения на сумму: {0:C}. Продолжить?", insert.Sum), String.Empty, MessageBoxButtons.OKCancel)));
                     if (answer == DialogResult.Cancel)
                     {
                         AddLogMessage("Отменено оператором!", true);
@@ -1480,7 +1480,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
                 if (Boolean.Parse(IniFile.ReadINI("Default", "IsNeedConfirmOperation")))
                 {
-                    DialogResult answer = MessageBox.Show(String.Format("Поступила команда на печать чека изъятия на сумму: {0:C}. Продолжить?", remove.Sum), String.Empty, MessageBoxButtons.OKCancel);
+                    DialogResult answer = (DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show(String.Format("Поступила команда на печать чека изъятия на сумму: {0:C}. Продолжить?", remove.Sum), String.Empty, MessageBoxButtons.OKCancel)));
                     if (answer == DialogResult.Cancel)
                     {
                         AddLogMessage("Отменено оператором!", true);
@@ -1594,7 +1594,7 @@ namespace BralaZa.LandeNor.KKMAgent
             if (!fPrinter.IsPaperPresent())
             {
                 AddLogMessage("Необходимо заменить бумагу в фискальном регистраторе!");
-                DialogResult answer = MessageBox.Show("ВНИМАНИЕ! ЗАКОНЧИЛАСЬ БУМАГА В ФИСКАЛЬНОМ РЕГИСТРАТОРЕ! ВСТАВЬТЕ БУМАГУ И НАЖНИТЕ ОК ДЛЯ ПРОДОЛЖЕНИЯ", "ПРЕДУПРЕЖДЕНИЕ", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
+                DialogResult answer = (DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show("ВНИМАНИЕ! ЗАКОНЧИЛАСЬ БУМАГА В ФИСКАЛЬНОМ РЕГИСТРАТОРЕ! ВСТАВЬТЕ БУМАГУ И НАЖНИТЕ ОК ДЛЯ ПРОДОЛЖЕНИЯ", "ПРЕДУПРЕЖДЕНИЕ", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation)));
                 if (answer == DialogResult.OK)
                 {
                     if (!fPrinter.IsPaperPresent())

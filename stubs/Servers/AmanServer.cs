@@ -178,9 +178,9 @@ namespace Servers
 
         static string Field(Dictionary<string, string> form, string name) => form.TryGetValue(name, out var value) ? value : "";
 
-        /// <summary>The manager sends the amount in its own culture, so a decimal comma is read as a point.</summary>
+        /// <summary>An amount is read as the service reads it, with a decimal point; anything else counts as 0.</summary>
         static decimal Amount(string text) =>
-            decimal.TryParse(text.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var value) ? value : 0;
+            decimal.TryParse(text, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var value) ? value : 0;
 
         static string Money(decimal value) => value.ToString("0.00", CultureInfo.InvariantCulture);
     }

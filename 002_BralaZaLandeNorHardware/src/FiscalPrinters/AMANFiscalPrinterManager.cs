@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -22,8 +23,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
     /// <summary>
     /// Client for the AMAN online cash-register service. Every operation fetches a token through
-    /// GetValidToken, so a lost or expired token is replaced by a fresh login before the request
-    /// goes out.
+    /// GetValidToken, so a lost or expired token, or one of another cashier than CashierName, is
+    /// replaced by a fresh login before the request goes out.
     /// </summary>
     public class AMANFiscalPrinterManager : FiscalPrinterManagerBase, IDisposable
     {
@@ -60,6 +61,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         private readonly object _tokenSync = new object();
 
         private string _token;
+        private string _tokenCashier;
 
         public AMANFiscalPrinterManager(string amauUrl, NLog.Logger logger)
         {
@@ -86,16 +88,16 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// Returns the cached token after checking it with a /test_auth call. If that check fails
-        /// for any reason, including a network error, the token is dropped and a login with the
-        /// cashier credentials follows. The lock stops two threads from logging in at the same
-        /// time.
+        /// Returns the cached token of the current CashierName after checking it with a /test_auth
+        /// call. If that check fails for any reason, including a network error, or the token belongs
+        /// to another cashier, a login with the cashier credentials follows. The lock stops two
+        /// threads from logging in at the same time.
         /// </summary>
         private string GetValidToken()
         {
             lock (_tokenSync)
             {
-                if (!string.IsNullOrWhiteSpace(_token))
+                if (!string.IsNullOrWhiteSpace(_token) && _tokenCashier == CashierName)
                 {
                     try
                     {
@@ -110,6 +112,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 }
 
                 _token = AuthByLoginAndPass(CashierName, CashierPassword);
+                _tokenCashier = CashierName;
                 Logger.Info("AMAN token received");
                 return _token;
             }
@@ -393,10 +396,6 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             }
         }
 
-        /// <summary>
-        /// summ.ToString() follows the current culture, so the decimal separator sent to the server
-        /// depends on the machine's regional settings.
-        /// </summary>
         public override void InsertCash(decimal summ, string cashierName = null, string cashierPwd = null)
         {
             var token = GetValidToken();
@@ -404,7 +403,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             var response = PostResponse(new List<KeyValuePair<string, string>>
             {
                 new KeyValuePair<string, string>("api_token", token),
-                new KeyValuePair<string, string>("summ", summ.ToString()),
+                new KeyValuePair<string, string>("summ", summ.ToString(CultureInfo.InvariantCulture)),
             }, INSERT_CASH_URI);
 
             EnsureOperationSuccess(response);
@@ -699,7 +698,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             var response = PostResponse(new List<KeyValuePair<string, string>>
             {
                 new KeyValuePair<string, string>("api_token", token),
-                new KeyValuePair<string, string>("summ", summ.ToString()),
+                new KeyValuePair<string, string>("summ", summ.ToString(CultureInfo.InvariantCulture)),
             }, REMOVE_CASH_URI);
 
             EnsureOperationSuccess(response);

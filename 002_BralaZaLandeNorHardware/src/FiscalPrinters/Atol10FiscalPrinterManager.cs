@@ -997,9 +997,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             }
             else
             {
-                // CashierPwd is converted to a string but then ignored, since
-                // SetCashierNameAndPassword sends only the name.
-                SetCashierNameAndPassword(check.CashierName, check.CashierPwd.ToString());
+                // CashierPwd is passed as it is (it may be empty); SetCashierNameAndPassword sends
+                // only the name.
+                SetCashierNameAndPassword(check.CashierName, check.CashierPwd);
             }
 
             fptr.setParam(

@@ -115,6 +115,10 @@ namespace BralaZa.Tests.KKMAgent
                         Assert.Contains("==== ВНЕСЕНИЕ ====", journal);
                         Assert.Contains("==== ИЗЪЯТИЕ ====", journal);
                         Assert.Contains("ВОЗВРАТЫ: 200.00", journal);
+                        var documents = journal.Split(new[] { "==== " }, StringSplitOptions.RemoveEmptyEntries);
+                        Assert.Contains("КАССИР: anna@club.kz", documents.Single(d => d.Contains("Абонемент  1500.00")));
+                        Assert.Contains("КАССИР: main@club.kz", documents.Single(d => d.StartsWith("ВНЕСЕНИЕ")));
+                        Assert.Contains("КАССИР: anna@club.kz", documents.Single(d => d.StartsWith("ИЗЪЯТИЕ")));
                     }
                 }
             }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Atol.Drivers10.Fptr;
 using BralaZa.LandeNor.Piot;
 using Xunit;
@@ -88,6 +89,38 @@ namespace BralaZa.Tests.KKMAgent
                 Assert.Contains("КАССИР: Сидоров", Document(agent, "ВНЕСЕНИЕ"));
                 Assert.Contains("СУММА: 300.00", Document(agent, "ВЫПЛАТА"));
                 Assert.Equal(700m, Fptr.Device.Cash);
+            }
+        }
+
+        [Fact]
+        public void ConfirmationBoxesAreAnsweredOnTheWindowsThread()
+        {
+            using (var agent = AgentHost.Start(configure: ini => ini.Write("Default", "IsNeedConfirmOperation", "True")))
+            {
+                var shownFromOtherThread = new System.Collections.Generic.List<bool>();
+                foreach (var answer in new[] { DialogResult.OK, DialogResult.Cancel, DialogResult.OK })
+                    agent.OnDialog<Form>(box =>
+                    {
+                        shownFromOtherThread.Add(agent.Form.InvokeRequired);
+                        box.DialogResult = answer;
+                    });
+                Assert.Contains(Success, agent.Post("/hardware/fp/insertCash", "{\"Sum\":500}"));
+                Assert.Contains("Отменено оператором!", agent.Post("/hardware/fp/insertCash", "{\"Sum\":200}"));
+                Assert.Contains(Success, agent.Post("/hardware/fp/insertCash", "{\"Sum\":300}"));
+
+                Assert.Equal(2, agent.Journals.Documents("atol10.txt").Count(d => d.StartsWith("ВНЕСЕНИЕ")));
+                Assert.Equal(800m, Fptr.Device.Cash);
+                Assert.Equal(new[] { false, false, false }, shownFromOtherThread);
+            }
+        }
+
+        [Fact]
+        public void PrintCheckWithoutCashierPasswordIsPrinted()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                Assert.Contains(Success, agent.Post("/hardware/fp/printCheck", Sale.Replace(",\"CashierPwd\":\"30\"", "")));
+                Assert.Contains("КАССИР: Иванова", Document(agent, "КАССОВЫЙ ЧЕК"));
             }
         }
 
