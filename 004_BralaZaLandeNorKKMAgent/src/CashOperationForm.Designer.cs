@@ -19,8 +19,6 @@ namespace BralaZa.LandeNor.KKMAgent
         {
             this.lblSum = new System.Windows.Forms.Label();
             this.sumNumericUpDown = new System.Windows.Forms.NumericUpDown();
-            this.lblCashier = new System.Windows.Forms.Label();
-            this.cashierTextBox = new System.Windows.Forms.TextBox();
             this.okBtn = new System.Windows.Forms.Button();
             this.cancelBtn = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.sumNumericUpDown)).BeginInit();
@@ -42,47 +40,31 @@ namespace BralaZa.LandeNor.KKMAgent
             this.sumNumericUpDown.Size = new System.Drawing.Size(220, 23);
             this.sumNumericUpDown.TabIndex = 0;
             // 
-            // lblCashier
-            // 
-            this.lblCashier.Location = new System.Drawing.Point(12, 47);
-            this.lblCashier.Name = "lblCashier";
-            this.lblCashier.Size = new System.Drawing.Size(90, 23);
-            this.lblCashier.Text = "Кассир";
-            // 
-            // cashierTextBox
-            // 
-            this.cashierTextBox.Location = new System.Drawing.Point(108, 44);
-            this.cashierTextBox.Name = "cashierTextBox";
-            this.cashierTextBox.Size = new System.Drawing.Size(220, 23);
-            this.cashierTextBox.TabIndex = 1;
-            // 
             // okBtn
             // 
-            this.okBtn.Location = new System.Drawing.Point(108, 84);
+            this.okBtn.Location = new System.Drawing.Point(108, 52);
             this.okBtn.Name = "okBtn";
             this.okBtn.Size = new System.Drawing.Size(107, 32);
-            this.okBtn.TabIndex = 2;
+            this.okBtn.TabIndex = 1;
             this.okBtn.Text = "ОК";
             this.okBtn.Click += new System.EventHandler(this.okBtn_Click);
             // 
             // cancelBtn
             // 
             this.cancelBtn.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.cancelBtn.Location = new System.Drawing.Point(221, 84);
+            this.cancelBtn.Location = new System.Drawing.Point(221, 52);
             this.cancelBtn.Name = "cancelBtn";
             this.cancelBtn.Size = new System.Drawing.Size(107, 32);
-            this.cancelBtn.TabIndex = 3;
+            this.cancelBtn.TabIndex = 2;
             this.cancelBtn.Text = "Отмена";
             // 
             // CashOperationForm
             // 
             this.AcceptButton = this.okBtn;
             this.CancelButton = this.cancelBtn;
-            this.ClientSize = new System.Drawing.Size(340, 128);
+            this.ClientSize = new System.Drawing.Size(340, 96);
             this.Controls.Add(this.lblSum);
             this.Controls.Add(this.sumNumericUpDown);
-            this.Controls.Add(this.lblCashier);
-            this.Controls.Add(this.cashierTextBox);
             this.Controls.Add(this.okBtn);
             this.Controls.Add(this.cancelBtn);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -99,8 +81,6 @@ namespace BralaZa.LandeNor.KKMAgent
 
         private System.Windows.Forms.Label lblSum;
         private System.Windows.Forms.NumericUpDown sumNumericUpDown;
-        private System.Windows.Forms.Label lblCashier;
-        private System.Windows.Forms.TextBox cashierTextBox;
         private System.Windows.Forms.Button okBtn;
         private System.Windows.Forms.Button cancelBtn;
     }

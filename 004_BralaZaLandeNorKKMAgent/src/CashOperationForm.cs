@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace BralaZa.LandeNor.KKMAgent
 {
     /// <summary>
-    /// Общая форма внесения и изъятия: сумма и кассир (по умолчанию кассир из настроек).
+    /// Общая форма внесения и изъятия: сумма; документ печатается под текущим кассиром.
     /// </summary>
     public partial class CashOperationForm : Form
     {
@@ -14,17 +14,11 @@ namespace BralaZa.LandeNor.KKMAgent
         {
             InitializeComponent();
             IniFile = iniFile;
-            cashierTextBox.Text = iniFile.ReadINI("Default", "CashierName");
         }
 
         protected decimal Sum
         {
             get { return sumNumericUpDown.Value; }
-        }
-
-        protected string CashierName
-        {
-            get { return cashierTextBox.Text; }
         }
 
         protected string CashierPwd

@@ -16,7 +16,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
         protected override void CreateDocument()
         {
-            Insert = new Insert { Sum = Sum, CashierName = CashierName, CashierPwd = CashierPwd };
+            Insert = new Insert { Sum = Sum, CashierPwd = CashierPwd };
         }
     }
 }

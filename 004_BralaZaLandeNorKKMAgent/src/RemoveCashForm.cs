@@ -16,7 +16,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
         protected override void CreateDocument()
         {
-            Remove = new Remove { Sum = Sum, CashierName = CashierName, CashierPwd = CashierPwd };
+            Remove = new Remove { Sum = Sum, CashierPwd = CashierPwd };
         }
     }
 }

@@ -461,6 +461,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
         private void UpdateReceiptTotal()
         {
+            decimal previousTotal = ParseDecimalSafe(totalTextBox.Text);
             // Example: 150.00 × 2 plus 99.90 × 1.5 gives 449.85.
             decimal total = _currentRows.Sum(r => r.PriceWithDiscount * (decimal)r.Qty);
             totalTextBox.Text = total.ToString("0.00");
@@ -470,9 +471,10 @@ namespace BralaZa.LandeNor.KKMAgent
             if (!decimal.TryParse(cardPaymentTextBox.Text, out var card))
                 card = 0;
 
-            // Cash is prefilled with the full total only while both boxes read zero or are
-            // unparsable. Once any split is entered, new positions leave it unchanged.
-            if (cash == 0 && card == 0)
+            // Cash follows the full total while card reads zero and cash reads zero, is unparsable
+            // or still holds the form's own prefill (the previous total). A sum the cashier typed,
+            // or a card part, is left unchanged by new positions.
+            if (card == 0 && (cash == 0 || cash == previousTotal))
             {
                 cashPaymentTextBox.Text = total.ToString("0.00");
                 cardPaymentTextBox.Text = "0.00";

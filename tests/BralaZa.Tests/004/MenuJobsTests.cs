@@ -46,6 +46,7 @@ namespace BralaZa.Tests.KKMAgent
                     Pick(f, "4600000000024");
                     AgentHost.Field<NumericUpDown>(f, "qtyNumericUpDown").Value = 2;
                     AgentHost.Field<Button>(f, "addPositionBtn").PerformClick();
+                    Assert.Equal(250m, decimal.Parse(AgentHost.Field<TextBox>(f, "cashPaymentTextBox").Text));
                     AgentHost.Field<TextBox>(f, "cardPaymentTextBox").Text = "100";
                     AgentHost.Field<Button>(f, "confirmBtn").PerformClick();
                     check = f.Check;
