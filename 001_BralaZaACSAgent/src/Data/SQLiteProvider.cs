@@ -221,9 +221,15 @@ namespace BralaZa.ACSAgent.Data
             return CheckExternalBarcode(number.ToString(), out personName);
         }
 
+        /// <summary>
+        /// Ключ-число списывается в том же нормализованном виде, в каком его сохранила команда
+        /// ("0800001" - это 800001), как и при проверке по чеку.
+        /// </summary>
         public static void DecrimentPassQtyByBarcode(string barcode)
         {
-            Execute("UPDATE Barcodes SET PassQty=PassQty-1 WHERE Number=@number AND PassQty>0", "@number", barcode);
+            decimal number;
+            Execute("UPDATE Barcodes SET PassQty=PassQty-1 WHERE Number=@number AND PassQty>0",
+                "@number", decimal.TryParse(barcode, out number) ? number.ToString() : barcode);
         }
 
         public static string GetPersonName(string barcode)

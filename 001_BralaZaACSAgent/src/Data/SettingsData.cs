@@ -107,7 +107,7 @@ namespace BralaZa.ACSAgent.Data
         [Browsable(false)]
         public List<FrData> FrData { get; set; } = new List<FrData>();
 
-        [Category("Список контроллеров"), DisplayName("Список контроллеров")]
+        [Category("Список контроллеров"), DisplayName("Контроллеры Perco-C01")]
         public List<PercoC01ControllerData> PercoControllersData { get; set; } = new List<PercoC01ControllerData>();
 
         [Browsable(false)]

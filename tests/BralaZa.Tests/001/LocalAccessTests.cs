@@ -38,13 +38,18 @@ namespace BralaZa.Tests.ACSAgent
         }
 
         [Fact]
-        public void ByCheckOpensForTheChequeNumberAndRefusesText()
+        public void ByCheckOpensForTheChequeNumberUntilItsPassesAreUsedAndRefusesText()
         {
-            using (var agent = new AgentRun(CheckAccessMode.ByCheck))
+            using (var agent = new AgentRun(CheckAccessMode.ByCheck, "PassQty", "2"))
             {
-                agent.SendKey("00042", "42");
+                agent.SendKey("0800001", "800001");
 
-                Assert.Single(agent.Card("00042"));
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Single(agent.Card("0800001"));
+                    agent.Pass("0800001");
+                }
+                Assert.Empty(agent.Card("0800001"));
                 Assert.Empty(agent.Card("abc"));
                 Assert.Equal("abc", agent.LastEvent().Barcode);
             }

@@ -61,6 +61,11 @@ namespace BralaZa.Tests.ACSAgent
                 {
                     form.Show();
                     Application.DoEvents();
+                    GridItem root = Find<PropertyGrid>(form, "settingsGrid").SelectedGridItem;
+                    while (root.Parent != null)
+                        root = root.Parent;
+                    Assert.Contains(root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()),
+                        item => item.PropertyDescriptor.Name == nameof(SettingsData.PercoControllersData));
                     SettingsData.Instant.PassDuration = 4321;
                     SettingsData.Instant.PercoControllersData.Add(new PercoC01ControllerData { Name = "Турникет 2", IPAdress = "127.0.0.1" });
                     Find<TabControl>(form, "tabs").SelectedIndex = 1;
