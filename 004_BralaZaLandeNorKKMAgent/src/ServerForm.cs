@@ -570,6 +570,9 @@ namespace BralaZa.LandeNor.KKMAgent
                                     FiscalPrinterManagerBase.CashierPassword = buyReturnObj.CashierPwd;
                                 }
                             }
+                            //PrintBuyReturnDocument и драйвер берут кассира из документа
+                            buyReturnObj.CashierName = FiscalPrinterManagerBase.CashierName;
+                            buyReturnObj.CashierPwd = FiscalPrinterManagerBase.CashierPassword;
 
                             buyReturnObj.IsNeedToPrint = true;
                             if (PrintBuyReturnDocument(buyReturnObj))

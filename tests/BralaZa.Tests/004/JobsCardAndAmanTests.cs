@@ -67,6 +67,9 @@ namespace BralaZa.Tests.KKMAgent
             {
                 Assert.Contains(Success, agent.Post("/hardware/fp/printCheck", CardSale));
                 Assert.Contains("КАССИР: Смирнова", Atol(agent).Last(d => d.StartsWith("КАССОВЫЙ ЧЕК")));
+                Assert.Contains(Success, agent.Post("/hardware/fp/buyReturn",
+                    "{\"ProductName\":\"Абонемент\",\"Price\":500,\"Qty\":1,\"PayType\":1,\"CashierName\":\"Петров\",\"CashierPwd\":\"1\"}"));
+                Assert.Contains("КАССИР: Смирнова", Atol(agent).Last(d => d.StartsWith("КАССОВЫЙ ЧЕК")));
             }
         }
 
@@ -119,6 +122,7 @@ namespace BralaZa.Tests.KKMAgent
                         Assert.Contains("КАССИР: anna@club.kz", documents.Single(d => d.Contains("Абонемент  1500.00")));
                         Assert.Contains("КАССИР: main@club.kz", documents.Single(d => d.StartsWith("ВНЕСЕНИЕ")));
                         Assert.Contains("КАССИР: anna@club.kz", documents.Single(d => d.StartsWith("ИЗЪЯТИЕ")));
+                        Assert.Contains("КАССИР: anna@club.kz", documents.Single(d => d.Contains("ВОЗВРАТ ПРОДАЖИ")));
                     }
                 }
             }
