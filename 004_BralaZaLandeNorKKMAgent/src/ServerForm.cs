@@ -1094,9 +1094,9 @@ namespace BralaZa.LandeNor.KKMAgent
         private string GetRequest(HttpListenerRequest request)
         {
             //Извлекаем данные из запроса
-            byte[] buffer = new byte[request.ContentLength64];
-            request.InputStream.Read(buffer, 0, (int)request.ContentLength64);
-            string requestContents = System.Text.Encoding.UTF8.GetString(buffer);
+            MemoryStream buffer = new MemoryStream();
+            request.InputStream.CopyTo(buffer);
+            string requestContents = System.Text.Encoding.UTF8.GetString(buffer.ToArray());
             return requestContents;
         }
 

@@ -131,6 +131,9 @@ namespace BralaZa.Tests.KKMAgent
                 return http.PostAsync(BaseUrl + path, content).Result.Content.ReadAsStringAsync().Result;
         }
 
+        /// <summary>Sends a request the test has made (path in BaseUrl, its own headers) to the agent.</summary>
+        public HttpResponseMessage Send(HttpRequestMessage request) => http.SendAsync(request).Result;
+
         /// <summary>GETs a path (with its query string) from the agent and returns the answer text.</summary>
         public string Get(string pathAndQuery)
         {

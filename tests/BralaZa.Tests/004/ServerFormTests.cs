@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Windows.Forms;
 using Atol.Drivers10.Fptr;
 using BralaZa.LandeNor.Piot;
@@ -43,6 +44,18 @@ namespace BralaZa.Tests.KKMAgent
                 Assert.Contains("КАССИР: Иванова", receipt);
                 Assert.Contains("Молоко  90.00 x 2 = 180.00", receipt);
                 Assert.Contains("НАЛИЧНЫМИ: 180.00", receipt);
+            }
+        }
+
+        [Fact]
+        public void ABodySentInChunksIsReadWhole()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                var post = new HttpRequestMessage(HttpMethod.Post, agent.BaseUrl + "/hardware/fp/printCheck") { Content = new StringContent(Sale) };
+                post.Headers.TransferEncodingChunked = true;
+                Assert.Contains(Success, agent.Send(post).Content.ReadAsStringAsync().Result);
+                Assert.Contains("Молоко  90.00 x 2 = 180.00", Document(agent, "КАССОВЫЙ ЧЕК"));
             }
         }
 
