@@ -76,6 +76,7 @@ namespace BralaZa.LandeNor.KKMAgent
         String TspiotPmsrVersion = String.Empty;
         String TspiotPmsrId = String.Empty;
         String TspiotToken = String.Empty;
+        String AllowedOrigins = String.Empty;
 
         private readonly SoldMarkingRepository _soldStorage =
             new SoldMarkingRepository();
@@ -97,6 +98,7 @@ namespace BralaZa.LandeNor.KKMAgent
             LMHost = IniFile.ReadINI("Default", "LMHost");
 
             TspiotBaseUrl = IniFile.ReadINI("Default", "TspiotBaseUrl");
+            AllowedOrigins = IniFile.ReadINI("Default", "AllowedOrigins");
             TspiotPmsrName = PMSR_NAME;
             TspiotPmsrVersion = Application.ProductVersion;
             TspiotPmsrId = PMSR_ID;
@@ -386,6 +388,15 @@ namespace BralaZa.LandeNor.KKMAgent
 
         void ProcessRequest(HttpListenerRequest request)
         {
+            //Страницам браузера отвечаем только с адресов из настройки AllowedOrigins (через запятую)
+            string origin = request.Headers["Origin"];
+            if (origin != null && !AllowedOrigins.Split(',').Select(o => o.Trim()).Contains(origin))
+            {
+                AddLogMessage("Отклонён запрос со страницы " + origin + ": адреса нет в настройке AllowedOrigins", true);
+                context.Response.StatusCode = 403;
+                context.Response.Close();
+                return;
+            }
 
             if (request.HttpMethod == "OPTIONS")
             {
@@ -1110,7 +1121,8 @@ namespace BralaZa.LandeNor.KKMAgent
         {
             HttpListenerResponse response = context.Response;
             response.ContentType = "text/plain; charset=UTF-8";
-            response.AddHeader("Access-Control-Allow-Origin", "*");
+            if (context.Request.Headers["Origin"] != null)
+                response.AddHeader("Access-Control-Allow-Origin", context.Request.Headers["Origin"]);
             response.AddHeader("Access-Control-Allow-Headers", "Content-Type");
             byte[] buffer = Encoding.UTF8.GetBytes(text);
             response.ContentLength64 = buffer.Length;

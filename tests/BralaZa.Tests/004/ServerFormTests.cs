@@ -60,6 +60,27 @@ namespace BralaZa.Tests.KKMAgent
         }
 
         [Fact]
+        public void OnlyPagesOfTheSetOriginsAreServed()
+        {
+            using (var agent = AgentHost.Start(configure: ini => ini.Write("Default", "AllowedOrigins", "https://crm.example")))
+            {
+                System.Func<string, HttpResponseMessage> insertFrom = origin =>
+                {
+                    var post = new HttpRequestMessage(HttpMethod.Post, agent.BaseUrl + "/hardware/fp/insertCash") { Content = new StringContent("{\"Sum\":1000}") };
+                    post.Headers.Add("Origin", origin);
+                    return agent.Send(post);
+                };
+                Assert.Equal(System.Net.HttpStatusCode.Forbidden, insertFrom("https://other.example").StatusCode);
+                Assert.Equal(0m, Fptr.Device.Cash);
+
+                var answer = insertFrom("https://crm.example");
+                Assert.Contains(Success, answer.Content.ReadAsStringAsync().Result);
+                Assert.Equal("https://crm.example", answer.Headers.GetValues("Access-Control-Allow-Origin").Single());
+                Assert.Equal(1000m, Fptr.Device.Cash);
+            }
+        }
+
+        [Fact]
         public void TheSameSaleIsNotPrintedTwiceWithinHalfAMinute()
         {
             using (var agent = AgentHost.Start())
