@@ -1586,7 +1586,7 @@ namespace BralaZa.LandeNor.KKMAgent
                 {
                     AddLogMessage("Нет экземпляра провайдера ККМ! Отчет распечатать невозможно!", true);
                     ShowNotification("Нет экземпляра провайдера ККМ! Отчет распечатать невозможно!");
-                    return true;
+                    return false;
                 }
 
                 this.ShowPaperWarn();
