@@ -1589,7 +1589,8 @@ namespace BralaZa.LandeNor.KKMAgent
                     return false;
                 }
 
-                this.ShowPaperWarn();
+                if (!this.ShowPaperWarn())
+                    return false;
                 
                 this.fPrinter.PrintXReport(null, null);
                 this.AddLogMessage("X-отчет распечатан!");
