@@ -1873,10 +1873,10 @@ namespace BralaZa.LandeNor.KKMAgent
                     AddLogMessage("Кассовая смена закрыта");
             }
             catch (NotImplementedException) { }
-            catch (Exception)
+            catch (Exception ex)
             {
-                MessageBox.Show("ВНИМАНИЕ! КАССОВАЯ СМЕНА ОТКРЫТА БОЛЕЕ 24 ЧАСОВ! НЕОБХОДИМО ЗАКРЫТЬ ЕЕ, СНЯВ Z-ОТЧЕТ!", "ПРЕДУПРЕЖДЕНИЕ", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                AddLogMessage("Кассовая смена открыта более 24 часов!");
+                MessageBox.Show("ВНИМАНИЕ! " + ex.Message, "ПРЕДУПРЕЖДЕНИЕ", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                AddLogMessage("Ошибка проверки кассовой смены! " + ex.Message, true, ex);
             }
         }
 
