@@ -248,6 +248,8 @@ namespace BralaZa.LandeNor.KKMAgent
                     while ((readText = reader.ReadLine()) != null)
                     {
                         var textParamss = readText.Split('\t');
+                        if (textParamss.Length < 4)
+                            continue; //Пустая или неполная строка
                         CashierData cashierData = new CashierData()
                         {
                             FullName = textParamss[0],
