@@ -174,7 +174,14 @@ namespace BralaZa.LandeNor.KKMAgent
                         return false;
                     }
                     SerialPort serialPort = new SerialPort(port);
-                    if (serialPort.IsOpen)
+                    try
+                    {
+                        serialPort.Open(); //Порт, занятый другой программой, не открывается
+                    }
+                    catch (UnauthorizedAccessException) { }
+                    bool isPortFree = serialPort.IsOpen;
+                    serialPort.Dispose();
+                    if (!isPortFree)
                     {
                         AddLogMessage("COM-порт " + port.ToString() + " недоступен! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\"! Если открыто ПО для работы с фискальным регистратором (Драйвер ККМ), то необходимо закрыть его и перезапустить ККМ Агент", true);
                         return false;
