@@ -381,6 +381,12 @@ namespace BralaZa.LandeNor.KKMAgent
                 }
                 catch (Exception ex)
                 {
+                    try
+                    {
+                        context.Response.StatusCode = 500; //Клиент не ждёт ответа на запрос, оборванный ошибкой
+                        context.Response.Close();
+                    }
+                    catch (Exception) { }
                     if (this.isNeedStopServer)
                     {
                         AddLogMessage("Сервер для приема команд на печать фискальных документов остановлен!");
@@ -1107,6 +1113,10 @@ namespace BralaZa.LandeNor.KKMAgent
                         };
                         SendRespone(context, result.ToJSON());
                     }
+                    break;
+                default:
+                    context.Response.StatusCode = 404;
+                    context.Response.Close();
                     break;
             }
         }
