@@ -76,6 +76,7 @@ namespace BralaZa.LandeNor.KKMAgent
         String TspiotPmsrVersion = String.Empty;
         String TspiotPmsrId = String.Empty;
         String TspiotToken = String.Empty;
+        String AllowedOrigins = String.Empty;
 
         private readonly SoldMarkingRepository _soldStorage =
             new SoldMarkingRepository();
@@ -97,6 +98,7 @@ namespace BralaZa.LandeNor.KKMAgent
             LMHost = IniFile.ReadINI("Default", "LMHost");
 
             TspiotBaseUrl = IniFile.ReadINI("Default", "TspiotBaseUrl");
+            AllowedOrigins = IniFile.ReadINI("Default", "AllowedOrigins");
             TspiotPmsrName = PMSR_NAME;
             TspiotPmsrVersion = Application.ProductVersion;
             TspiotPmsrId = PMSR_ID;
@@ -172,7 +174,14 @@ namespace BralaZa.LandeNor.KKMAgent
                         return false;
                     }
                     SerialPort serialPort = new SerialPort(port);
-                    if (serialPort.IsOpen)
+                    try
+                    {
+                        serialPort.Open(); //Порт, занятый другой программой, не открывается
+                    }
+                    catch (UnauthorizedAccessException) { }
+                    bool isPortFree = serialPort.IsOpen;
+                    serialPort.Dispose();
+                    if (!isPortFree)
                     {
                         AddLogMessage("COM-порт " + port.ToString() + " недоступен! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\"! Если открыто ПО для работы с фискальным регистратором (Драйвер ККМ), то необходимо закрыть его и перезапустить ККМ Агент", true);
                         return false;
@@ -246,6 +255,8 @@ namespace BralaZa.LandeNor.KKMAgent
                     while ((readText = reader.ReadLine()) != null)
                     {
                         var textParamss = readText.Split('\t');
+                        if (textParamss.Length < 4)
+                            continue; //Пустая или неполная строка
                         CashierData cashierData = new CashierData()
                         {
                             FullName = textParamss[0],
@@ -370,6 +381,12 @@ namespace BralaZa.LandeNor.KKMAgent
                 }
                 catch (Exception ex)
                 {
+                    try
+                    {
+                        context.Response.StatusCode = 500; //Клиент не ждёт ответа на запрос, оборванный ошибкой
+                        context.Response.Close();
+                    }
+                    catch (Exception) { }
                     if (this.isNeedStopServer)
                     {
                         AddLogMessage("Сервер для приема команд на печать фискальных документов остановлен!");
@@ -386,6 +403,15 @@ namespace BralaZa.LandeNor.KKMAgent
 
         void ProcessRequest(HttpListenerRequest request)
         {
+            //Страницам браузера отвечаем только с адресов из настройки AllowedOrigins (через запятую)
+            string origin = request.Headers["Origin"];
+            if (origin != null && !AllowedOrigins.Split(',').Select(o => o.Trim()).Contains(origin))
+            {
+                AddLogMessage("Отклонён запрос со страницы " + origin + ": адреса нет в настройке AllowedOrigins", true);
+                context.Response.StatusCode = 403;
+                context.Response.Close();
+                return;
+            }
 
             if (request.HttpMethod == "OPTIONS")
             {
@@ -570,6 +596,9 @@ namespace BralaZa.LandeNor.KKMAgent
                                     FiscalPrinterManagerBase.CashierPassword = buyReturnObj.CashierPwd;
                                 }
                             }
+                            //PrintBuyReturnDocument и драйвер берут кассира из документа
+                            buyReturnObj.CashierName = FiscalPrinterManagerBase.CashierName;
+                            buyReturnObj.CashierPwd = FiscalPrinterManagerBase.CashierPassword;
 
                             buyReturnObj.IsNeedToPrint = true;
                             if (PrintBuyReturnDocument(buyReturnObj))
@@ -1085,15 +1114,19 @@ namespace BralaZa.LandeNor.KKMAgent
                         SendRespone(context, result.ToJSON());
                     }
                     break;
+                default:
+                    context.Response.StatusCode = 404;
+                    context.Response.Close();
+                    break;
             }
         }
 
         private string GetRequest(HttpListenerRequest request)
         {
             //Извлекаем данные из запроса
-            byte[] buffer = new byte[request.ContentLength64];
-            request.InputStream.Read(buffer, 0, (int)request.ContentLength64);
-            string requestContents = System.Text.Encoding.UTF8.GetString(buffer);
+            MemoryStream buffer = new MemoryStream();
+            request.InputStream.CopyTo(buffer);
+            string requestContents = System.Text.Encoding.UTF8.GetString(buffer.ToArray());
             return requestContents;
         }
 
@@ -1107,7 +1140,8 @@ namespace BralaZa.LandeNor.KKMAgent
         {
             HttpListenerResponse response = context.Response;
             response.ContentType = "text/plain; charset=UTF-8";
-            response.AddHeader("Access-Control-Allow-Origin", "*");
+            if (context.Request.Headers["Origin"] != null)
+                response.AddHeader("Access-Control-Allow-Origin", context.Request.Headers["Origin"]);
             response.AddHeader("Access-Control-Allow-Headers", "Content-Type");
             byte[] buffer = Encoding.UTF8.GetBytes(text);
             response.ContentLength64 = buffer.Length;
@@ -1571,10 +1605,11 @@ namespace BralaZa.LandeNor.KKMAgent
                 {
                     AddLogMessage("Нет экземпляра провайдера ККМ! Отчет распечатать невозможно!", true);
                     ShowNotification("Нет экземпляра провайдера ККМ! Отчет распечатать невозможно!");
-                    return true;
+                    return false;
                 }
 
-                this.ShowPaperWarn();
+                if (!this.ShowPaperWarn())
+                    return false;
                 
                 this.fPrinter.PrintXReport(null, null);
                 this.AddLogMessage("X-отчет распечатан!");
@@ -1857,10 +1892,10 @@ namespace BralaZa.LandeNor.KKMAgent
                     AddLogMessage("Кассовая смена закрыта");
             }
             catch (NotImplementedException) { }
-            catch (Exception)
+            catch (Exception ex)
             {
-                MessageBox.Show("ВНИМАНИЕ! КАССОВАЯ СМЕНА ОТКРЫТА БОЛЕЕ 24 ЧАСОВ! НЕОБХОДИМО ЗАКРЫТЬ ЕЕ, СНЯВ Z-ОТЧЕТ!", "ПРЕДУПРЕЖДЕНИЕ", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                AddLogMessage("Кассовая смена открыта более 24 часов!");
+                MessageBox.Show("ВНИМАНИЕ! " + ex.Message, "ПРЕДУПРЕЖДЕНИЕ", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                AddLogMessage("Ошибка проверки кассовой смены! " + ex.Message, true, ex);
             }
         }
 

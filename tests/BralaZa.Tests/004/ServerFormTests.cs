@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Windows.Forms;
 using Atol.Drivers10.Fptr;
 using BralaZa.LandeNor.Piot;
@@ -43,6 +44,39 @@ namespace BralaZa.Tests.KKMAgent
                 Assert.Contains("КАССИР: Иванова", receipt);
                 Assert.Contains("Молоко  90.00 x 2 = 180.00", receipt);
                 Assert.Contains("НАЛИЧНЫМИ: 180.00", receipt);
+            }
+        }
+
+        [Fact]
+        public void ABodySentInChunksIsReadWhole()
+        {
+            using (var agent = AgentHost.Start())
+            {
+                var post = new HttpRequestMessage(HttpMethod.Post, agent.BaseUrl + "/hardware/fp/printCheck") { Content = new StringContent(Sale) };
+                post.Headers.TransferEncodingChunked = true;
+                Assert.Contains(Success, agent.Send(post).Content.ReadAsStringAsync().Result);
+                Assert.Contains("Молоко  90.00 x 2 = 180.00", Document(agent, "КАССОВЫЙ ЧЕК"));
+            }
+        }
+
+        [Fact]
+        public void OnlyPagesOfTheSetOriginsAreServed()
+        {
+            using (var agent = AgentHost.Start(configure: ini => ini.Write("Default", "AllowedOrigins", "https://crm.example")))
+            {
+                System.Func<string, HttpResponseMessage> insertFrom = origin =>
+                {
+                    var post = new HttpRequestMessage(HttpMethod.Post, agent.BaseUrl + "/hardware/fp/insertCash") { Content = new StringContent("{\"Sum\":1000}") };
+                    post.Headers.Add("Origin", origin);
+                    return agent.Send(post);
+                };
+                Assert.Equal(System.Net.HttpStatusCode.Forbidden, insertFrom("https://other.example").StatusCode);
+                Assert.Equal(0m, Fptr.Device.Cash);
+
+                var answer = insertFrom("https://crm.example");
+                Assert.Contains(Success, answer.Content.ReadAsStringAsync().Result);
+                Assert.Equal("https://crm.example", answer.Headers.GetValues("Access-Control-Allow-Origin").Single());
+                Assert.Equal(1000m, Fptr.Device.Cash);
             }
         }
 
