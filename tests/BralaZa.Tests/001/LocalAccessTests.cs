@@ -19,6 +19,10 @@ namespace BralaZa.Tests.ACSAgent
                 var opened = Assert.Single(agent.Card("123456"));
                 Assert.Contains("\"direction\":0,\"action\":\"open\"", opened);
                 Assert.Equal("Вход разрешен", agent.LastEvent().Description);
+
+                // the add-barcode token command, with a key that is no number
+                agent.SendKey("AddBarcodeToLocalDB?Number=K-42&DateFrom=2020-01-01&DateTill=2099-01-01", "K-42");
+                Assert.Single(agent.Card("K-42"));
             }
         }
 

@@ -7,6 +7,8 @@ namespace BralaZa.ACSAgent.TCP.Commads
 {
     public class AddBarcodeToLocalDBCommand : CommandBase
     {
+        public const string CommandToken = "AddBarcodeToLocalDB";
+
         protected override void ExecuteInternal(StringDictionary parameters)
         {
             BarcodeData barcodeData = null;

@@ -23,7 +23,7 @@ namespace BralaZa.ACSAgent.TCP.Commads
         /// </summary>
         private CommandManager()
         {
-            var commandNamespace = "BralaZa.LandeNor.Server.TCP.Commads";
+            var commandNamespace = "BralaZa.ACSAgent.TCP.Commads";
 
             //получаем команды из текущей сборки реализующие CommandBase и читаем их поля CommandToken формируем мапу
             var types = Assembly.GetExecutingAssembly().GetTypes().
