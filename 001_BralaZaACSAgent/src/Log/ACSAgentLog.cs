@@ -143,10 +143,9 @@ namespace BralaZa.ACSAgent.Log
                     break;
             }
 
-            // A target logs from its chosen level up to Error, so Fatal never reaches either
-            // target; Off on both ends disables the rule.
-            var minLevelFileLog = nlogLevelFileLog == LogLevel.Off ? LogLevel.Off : LogLevel.Error;
-            var minLevelWindowLog = nlogLevelWindowLog == LogLevel.Off ? LogLevel.Off : LogLevel.Error;
+            // A target logs from its chosen level up to Fatal; Off on both ends disables the rule.
+            var minLevelFileLog = nlogLevelFileLog == LogLevel.Off ? LogLevel.Off : LogLevel.Fatal;
+            var minLevelWindowLog = nlogLevelWindowLog == LogLevel.Off ? LogLevel.Off : LogLevel.Fatal;
 
             if (nlogRichTextBoxTarget != null)
             {

@@ -8,6 +8,7 @@ using BralaZa.ACSAgent.Common;
 using BralaZa.ACSAgent.Data;
 using BralaZa.ACSAgent.Forms;
 using BralaZa.ACSAgent.Helpers;
+using BralaZa.ACSAgent.Log;
 using Xunit;
 
 namespace BralaZa.Tests.ACSAgent
@@ -70,9 +71,11 @@ namespace BralaZa.Tests.ACSAgent
                     SettingsData.Instant.PercoControllersData.Add(new PercoC01ControllerData { Name = "Турникет 2", IPAdress = "127.0.0.1" });
                     Find<TabControl>(form, "tabs").SelectedIndex = 1;
                     Find<Button>(form, "saveBtn").PerformClick();
+                    ACSAgentLog.Logger.Fatal("Сбой агента");
                     Application.DoEvents();
 
                     Assert.Contains("Настройки сохранены", Find<RichTextBox>(form, "logBox").Text);
+                    Assert.Contains("Сбой агента", Find<RichTextBox>(form, "logBox").Text);
                     Assert.Equal("Нет соединения", Find<ListView>(form, "controllersState").Items[0].SubItems[2].Text);
                     form.Close();
                 }
