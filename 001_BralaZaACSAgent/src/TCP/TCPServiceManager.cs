@@ -83,14 +83,14 @@ namespace BralaZa.ACSAgent.TCP
             while (stream.Read(bytes, 0, 2) > 0)
             {
                 //try to fill without doing bounds check...
-                if (bytes[1] == '\r' || bytes[1] == 65)
+                if (bytes[1] == '\r' || bytes[1] == '\n')
                 {
                     lineBuffer[index++] = (char)bytes[0];
                     foundCr = true;
                 }
                 else
                 {
-                    if (bytes[0] == '\r' || bytes[0] == 65)
+                    if (bytes[0] == '\r' || bytes[0] == '\n')
                     {
                         foundCr = true;
                     }

@@ -1,6 +1,10 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using BralaZa.ACSAgent.Common;
 using BralaZa.ACSAgent.Data;
+using BralaZa.ACSAgent.TCP;
 using Xunit;
 
 namespace BralaZa.Tests.ACSAgent
@@ -23,6 +27,27 @@ namespace BralaZa.Tests.ACSAgent
                 // the add-barcode token command, with a key that is no number
                 agent.SendKey("AddBarcodeToLocalDB?Number=K-42&DateFrom=2020-01-01&DateTill=2099-01-01", "K-42");
                 Assert.Single(agent.Card("K-42"));
+            }
+        }
+
+        [Fact]
+        public void TcpReadLineEndsAtTheLineFeed()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (var client = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
+                using (var server = listener.AcceptTcpClient())
+                {
+                    var bytes = Encoding.ASCII.GetBytes("BAD\n");
+                    client.GetStream().Write(bytes, 0, bytes.Length);
+                    Assert.Equal("BAD", TCPServiceManager.ReadLine(server.GetStream()));
+                }
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 
