@@ -545,8 +545,8 @@ namespace BralaZa.ACSAgent.ACSProviders
         }
 
         /// <summary>
-        /// The local database check, which opens the gate when the key is known. It reads
-        /// evnt.Controller without a null check.
+        /// The local database check, which opens the gate when the key is known. An event without a
+        /// controller is logged with an empty controller name.
         /// </summary>
         private bool ProcessRequestAccessByLocalDB(ref ACSEvent evnt)
         {
@@ -554,7 +554,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             string personName;
             if (SQLiteProvider.CheckExternalBarcode(evnt.Barcode, out personName))
             {
-                ACSAgentLog.Logger.Info($"Доступ по ключу {evnt.Barcode} для контроллера {evnt.Controller.Name} разрешен! Данный ключ существует в локальной базе данных!");
+                ACSAgentLog.Logger.Info($"Доступ по ключу {evnt.Barcode} для контроллера {evnt.Controller?.Name} разрешен! Данный ключ существует в локальной базе данных!");
                 evnt.PersonName = personName;
                 // A Direction value of 0 is treated as entry for the description text.
                 evnt.Description = evnt.Direction == 0 ? "Вход разрешен" : "Выход разрешен";
@@ -565,7 +565,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             }
             else
             {
-                ACSAgentLog.Logger.Warn($"Запрет доступа по ключу {evnt.Barcode} для контроллера {evnt.Controller.Name}! Данный ключ отсутствует в локальной базе данных, был использован или срок его действия истек!");
+                ACSAgentLog.Logger.Warn($"Запрет доступа по ключу {evnt.Barcode} для контроллера {evnt.Controller?.Name}! Данный ключ отсутствует в локальной базе данных, был использован или срок его действия истек!");
                 evnt.Description = evnt.Direction == 0 ? "Вход запрещен" : "Выход запрещен";
                 return false;
             }

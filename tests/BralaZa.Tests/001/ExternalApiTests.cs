@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BralaZa.ACSAgent.Common;
+using BralaZa.ACSAgent.Data;
 using Servers;
 using Xunit;
 
@@ -89,6 +90,10 @@ namespace BralaZa.Tests.ACSAgent
 
                 Assert.Single(agent.Card("555"));
                 Assert.Single(agent.Card("1001"));
+
+                // a check event without a controller, refused by both
+                agent.Provider.ProcessEvent(new ACSEvent { Type = EventType.RequestToCheck, Barcode = "2002" });
+                Assert.Equal("Вход запрещен", agent.LastEvent().Description);
             }
         }
 
