@@ -5,6 +5,7 @@ using BralaZa.ACSAgent.Log;
 using BralaZa.ACSAgent.TCP;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -23,7 +24,7 @@ namespace BralaZa.ACSAgent.ACSProviders
         private HttpListener listener = new HttpListener();
         private int count = 0;
 
-        private Dictionary<WebSocket, PercoC01ControllerData> controlersDictonary = new Dictionary<WebSocket, PercoC01ControllerData>();
+        private ConcurrentDictionary<WebSocket, PercoC01ControllerData> controlersDictonary = new ConcurrentDictionary<WebSocket, PercoC01ControllerData>();
         private List<PercoC01ControllerData> controllers = null;
         public PercoC01Provider()
         {
@@ -145,7 +146,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                 return;
             }
 
-            controlersDictonary.Add(webSocket, controller);
+            controlersDictonary.TryAdd(webSocket, controller);
             ACSAgentLog.Logger.Info($"Соединение с контроллером с IP {listenerContext.Request.RemoteEndPoint.Address.ToString()} установленно!");
 
             try
@@ -162,7 +163,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                         await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", System.Threading.CancellationToken.None);
                         if (controlersDictonary.ContainsKey(webSocket))
                         {
-                            controlersDictonary.Remove(webSocket);
+                            controlersDictonary.TryRemove(webSocket, out _);
                         }
                     }
                     else if (receiveResult.MessageType == WebSocketMessageType.Text)
@@ -195,7 +196,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                 {
                     if (controlersDictonary.ContainsKey(webSocket))
                     {
-                        controlersDictonary.Remove(webSocket);
+                        controlersDictonary.TryRemove(webSocket, out _);
                     }
                     webSocket.Dispose();
                 }
@@ -234,7 +235,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                         await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", System.Threading.CancellationToken.None);
                         if (controlersDictonary.ContainsKey(webSocket))
                         {
-                            controlersDictonary.Remove(webSocket);
+                            controlersDictonary.TryRemove(webSocket, out _);
                         }
                     }
                     else if (receiveResult.MessageType == WebSocketMessageType.Text)
@@ -258,7 +259,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                 {
                     if (controlersDictonary.ContainsKey(webSocket))
                     {
-                        controlersDictonary.Remove(webSocket);
+                        controlersDictonary.TryRemove(webSocket, out _);
                     }
                     webSocket.Dispose();
                 }

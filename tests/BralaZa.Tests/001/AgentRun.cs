@@ -41,7 +41,7 @@ namespace BralaZa.Tests.ACSAgent
             Set(settings);
             SQLiteProvider.UpdatePercoC01DataList(new List<PercoC01ControllerData> { Controller });
             Provider = AgentEngine.Start();
-            var connections = (Dictionary<WebSocket, PercoC01ControllerData>)typeof(PercoC01Provider)
+            var connections = (IDictionary<WebSocket, PercoC01ControllerData>)typeof(PercoC01Provider)
                 .GetField("controlersDictonary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Provider);
             connections.Add(Socket, SQLiteProvider.GetListPercoC01Data()[0]);
         }
