@@ -427,7 +427,14 @@ namespace BralaZa.ACSAgent.ACSProviders
             byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
 
             ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            try
+            {
+                await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            }
+            catch (Exception e)
+            {
+                ACSAgentLog.Logger.Error(e, "Ошибка отправки команды контроллеру Perco-C01!");
+            }
         }
 
         public override void OpenTurnstile(ACSControllerData controller, Common.Direction direction, int passDuration, HttpListenerContext listenerContext = null, int actuatorNumber = 0)
@@ -462,7 +469,14 @@ namespace BralaZa.ACSAgent.ACSProviders
             byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
 
             ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            try
+            {
+                await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            }
+            catch (Exception e)
+            {
+                ACSAgentLog.Logger.Error(e, "Ошибка отправки команды контроллеру Perco-C01!");
+            }
         }
 
         protected async void AccessDeny(WebSocket socket)
@@ -473,7 +487,14 @@ namespace BralaZa.ACSAgent.ACSProviders
             byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
 
             ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            try
+            {
+                await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            }
+            catch (Exception e)
+            {
+                ACSAgentLog.Logger.Error(e, "Ошибка отправки команды контроллеру Perco-C01!");
+            }
         }
 
     }

@@ -105,6 +105,7 @@ namespace BralaZa.Tests.ACSAgent
     sealed class ControllerSocket : WebSocket
     {
         public readonly List<string> Sent = new List<string>();
+        public Exception SendError;
         public override WebSocketCloseStatus? CloseStatus => null;
         public override string CloseStatusDescription => null;
         public override WebSocketState State => WebSocketState.Open;
@@ -118,6 +119,8 @@ namespace BralaZa.Tests.ACSAgent
 
         public override Task SendAsync(ArraySegment<byte> buffer, WebSocketMessageType type, bool end, CancellationToken c)
         {
+            if (SendError != null)
+                return Task.FromException(SendError);
             Sent.Add(Encoding.UTF8.GetString(buffer.Array, buffer.Offset, buffer.Count));
             return Task.FromResult(0);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Net.WebSockets;
 using System.Text;
 using BralaZa.ACSAgent.Common;
 using BralaZa.ACSAgent.Data;
@@ -110,6 +111,11 @@ namespace BralaZa.Tests.ACSAgent
             {
                 Assert.Empty(agent.Card("nobody", 0));
                 Assert.Contains("\"direction\":1,\"action\":\"open\"", Assert.Single(agent.Card("nobody", 1)));
+
+                // the socket closes mid-send: the error stays in the provider, the pass is still logged
+                agent.Socket.SendError = new WebSocketException("closed");
+                Assert.Empty(agent.Card("nobody", 1));
+                Assert.Equal(Direction.Exit, agent.LastEvent().Direction);
             }
         }
 
