@@ -55,7 +55,10 @@ namespace BralaZa.ACSAgent.Helpers
 
                     // runas needs UseShellExecute; Start returns null when no new process is
                     // created, hence the null-conditional.
-                    Process.Start(psi)?.WaitForExit();
+                    using (var process = Process.Start(psi))
+                    {
+                        process?.WaitForExit();
+                    }
                 }
             }
             catch (Exception exception)
