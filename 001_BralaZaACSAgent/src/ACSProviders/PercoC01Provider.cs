@@ -400,6 +400,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             SKDEvent.Type = EventType.Pass;
             SKDEvent.Barcode = barcode?.ToString();
             SKDEvent.Controller = controller;
+            SKDEvent.ActuatorNumber = actuatorNumber;
 
             if (direction == 0)
             {
