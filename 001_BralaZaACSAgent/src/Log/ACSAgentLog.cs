@@ -15,24 +15,29 @@ namespace BralaZa.ACSAgent.Log
     public class ACSAgentLog
     {
         private static DateTime FileCreatedDate { get; set; }
+        private static readonly object RebuildLock = new object();
 
         /// <summary>
         /// Each access compares today with the date the current file was configured and rebuilds
-        /// the configuration once the day changes, so logging moves to a new daily file.
+        /// the configuration once the day changes, so logging moves to a new daily file; the lock
+        /// lets one thread rebuild it, with the window target only if it is attached now.
         /// </summary>
         public static Logger Logger
         {
             get
             {
-                // check date
-                if (DateTime.Now.Date > ACSAgentLog.FileCreatedDate.Date)
+                lock (RebuildLock)
                 {
-                    // create new log file
-                    EnableLog();
+                    // check date
+                    if (DateTime.Now.Date > ACSAgentLog.FileCreatedDate.Date)
+                    {
+                        // create new log file
+                        EnableLog(LogManager.Configuration == null || LogManager.Configuration.FindTargetByName("consoleLogger") != null);
 
-                    // refreshed logger
-                    // in every call, routing to the current file name
-                    LogManager.ReconfigExistingLoggers();
+                        // refreshed logger
+                        // in every call, routing to the current file name
+                        LogManager.ReconfigExistingLoggers();
+                    }
                 }
 
                 return LogManager.GetLogger("LandeNor");
@@ -66,9 +71,8 @@ namespace BralaZa.ACSAgent.Log
             //сконфигурировать файловый льготчик
             FileTarget fileNlogTarget = new FileTarget();
             fileNlogTarget.Layout = "${longdate} ${message} ${exception:format=tostring}";
-            // The file name uses the current culture's short date format; a format containing '/'
-            // would create subfolders instead of one file.
-            fileNlogTarget.FileName = $"{ResolveLogDirectory()}\\{DateTime.Now.Date:d}.log";
+            // The file name is the date as day.month.year, whatever the culture's date separator.
+            fileNlogTarget.FileName = $"{ResolveLogDirectory()}\\{DateTime.Now.Date:dd.MM.yyyy}.log";
             // Keeping the file open speeds writes; rolling over relies on a full reconfiguration,
             // which the date check in Logger performs.
             fileNlogTarget.KeepFileOpen = true;
