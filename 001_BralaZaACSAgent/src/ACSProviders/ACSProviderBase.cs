@@ -619,6 +619,11 @@ namespace BralaZa.ACSAgent.ACSProviders
 
                 return true;
             }
+            catch (Exception ex) when (!(ex is FormatException || ex is OverflowException))
+            {
+                ACSAgentLog.Logger.Error(ex, "Ошибка проверки доступа по чеку {0}!", evnt.Barcode);
+                return false;
+            }
             catch
             {
                 ACSAgentLog.Logger.Info("Переданный штрих не соответствует формату, указываему на чеках");
