@@ -41,7 +41,7 @@ namespace BralaZa.Tests.ACSAgent
             Set(settings);
             SQLiteProvider.UpdatePercoC01DataList(new List<PercoC01ControllerData> { Controller });
             Provider = AgentEngine.Start();
-            var connections = (Dictionary<WebSocket, PercoC01ControllerData>)typeof(PercoC01Provider)
+            var connections = (IDictionary<WebSocket, PercoC01ControllerData>)typeof(PercoC01Provider)
                 .GetField("controlersDictonary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Provider);
             connections.Add(Socket, SQLiteProvider.GetListPercoC01Data()[0]);
         }
@@ -105,6 +105,7 @@ namespace BralaZa.Tests.ACSAgent
     sealed class ControllerSocket : WebSocket
     {
         public readonly List<string> Sent = new List<string>();
+        public Exception SendError;
         public override WebSocketCloseStatus? CloseStatus => null;
         public override string CloseStatusDescription => null;
         public override WebSocketState State => WebSocketState.Open;
@@ -118,6 +119,8 @@ namespace BralaZa.Tests.ACSAgent
 
         public override Task SendAsync(ArraySegment<byte> buffer, WebSocketMessageType type, bool end, CancellationToken c)
         {
+            if (SendError != null)
+                return Task.FromException(SendError);
             Sent.Add(Encoding.UTF8.GetString(buffer.Array, buffer.Offset, buffer.Count));
             return Task.FromResult(0);
         }

@@ -1,6 +1,11 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
 using BralaZa.ACSAgent.Common;
 using BralaZa.ACSAgent.Data;
+using BralaZa.ACSAgent.TCP;
 using Xunit;
 
 namespace BralaZa.Tests.ACSAgent
@@ -19,6 +24,31 @@ namespace BralaZa.Tests.ACSAgent
                 var opened = Assert.Single(agent.Card("123456"));
                 Assert.Contains("\"direction\":0,\"action\":\"open\"", opened);
                 Assert.Equal("Вход разрешен", agent.LastEvent().Description);
+
+                // the add-barcode token command, with a key that is no number
+                agent.SendKey("AddBarcodeToLocalDB?Number=K-42&DateFrom=2020-01-01&DateTill=2099-01-01", "K-42");
+                Assert.Single(agent.Card("K-42"));
+            }
+        }
+
+        [Fact]
+        public void TcpReadLineEndsAtTheLineFeed()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (var client = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
+                using (var server = listener.AcceptTcpClient())
+                {
+                    var bytes = Encoding.ASCII.GetBytes("BAD\n");
+                    client.GetStream().Write(bytes, 0, bytes.Length);
+                    Assert.Equal("BAD", TCPServiceManager.ReadLine(server.GetStream()));
+                }
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 
@@ -81,6 +111,11 @@ namespace BralaZa.Tests.ACSAgent
             {
                 Assert.Empty(agent.Card("nobody", 0));
                 Assert.Contains("\"direction\":1,\"action\":\"open\"", Assert.Single(agent.Card("nobody", 1)));
+
+                // the socket closes mid-send: the error stays in the provider, the pass is still logged
+                agent.Socket.SendError = new WebSocketException("closed");
+                Assert.Empty(agent.Card("nobody", 1));
+                Assert.Equal(Direction.Exit, agent.LastEvent().Direction);
             }
         }
 
