@@ -677,9 +677,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 string resultDescription = GetResultDescription();
                 
-                // Code -3807 is excluded from the cancel attempt. CancelDocument calls CheckError
-                // itself, so a cancel that fails will throw from inside this method before the
-                // outer exception is built.
+                // Code -3807 is excluded from the cancel attempt. CancelDocument checks its own
+                // cancel without coming back here, so a cancel that fails will throw from inside
+                // this method before the outer exception is built.
                 if (resultCode != -3807)
 				{
 					CancelDocument(resultCode);
@@ -719,7 +719,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 HardwareLog.Logger.Info("Есть незакрытый чек, закрываем его");
                 _fprnClass.InvokeMember("CancelCheck", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
-                CheckError("Ошибка при отмене чека.");
+                if (GetResultCode() != 0)
+                {
+                    throw new SystemException("Ошибка при отмене чека." + Environment.NewLine + GetResultDescription());
+                }
 				HardwareLog.Logger.Info("Фискальник Атол. Переходим в режим выбора");
 				SetKKMMode(0);
 			}
