@@ -166,14 +166,14 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// The value is sent through Summ, as in the sum-based methods, but the driver method
-        /// called is PercentsCharge.
+        /// The value is sent through Percents, as in PercentageDiscountRegistration, and the
+        /// driver method called is PercentsCharge.
         /// </summary>
         public void PercentsChargeRegistration(double summ, bool forAllCheck)
         {
             HardwareLog.Logger.Info("Фискальник Атол. Регистрация надбавки (сумма)");
             int destination = forAllCheck ? 0 : 1;
-            _fprnClass.InvokeMember("Summ", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { summ });
+            _fprnClass.InvokeMember("Percents", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { summ });
             _fprnClass.InvokeMember("Destination", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { destination });
             _fprnClass.InvokeMember("PercentsCharge", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при регистрации надбавки (сумма).");
@@ -220,12 +220,12 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 HardwareLog.Logger.Info("Фискальник Атол. E-mail/телефон клиента не указан");
             }
-            // Both attribute properties are set here, but WriteAttribute is not called in this
-            // branch.
             if (check.TaxType != Common.TaxType.NoSet)
             {
                 _fprnClass.InvokeMember("AttrNumber", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 1055 });
                 _fprnClass.InvokeMember("AttrValue", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { check.TaxType });
+                _fprnClass.InvokeMember("WriteAttribute", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
+                CheckError("Ошибка при установке системы налогообложения");
             }
             HardwareLog.Logger.Info("Фискальник Атол. Печать строк продажи.");
             // Each row sets its own discount and tax properties before being registered. Values
@@ -390,6 +390,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             _fprnClass.InvokeMember("Summ", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { (double)summ });
             HardwareLog.Logger.Info("Фискальник Атол. Регистрируем изъятие");
             _fprnClass.InvokeMember("CashOutcome", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
+            CheckError("Ошибка при регистрации изъятия.");
             HardwareLog.Logger.Info("Фискальник Атол. Изъятие наличных завершено");
         }
 
