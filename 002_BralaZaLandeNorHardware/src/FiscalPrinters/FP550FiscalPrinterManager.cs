@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using BralaZa.LandeNor.Hardware.Common;
 
@@ -220,7 +221,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
             // The sign chooses the direction: "+" deposits and "-" withdraws. With a sum of 150
             // this gives "+150.00"; a negative sum would give "+-150.00".
-            string parameters = string.Format("+{0:F2}", summ);
+            string parameters = string.Format(CultureInfo.InvariantCulture, "+{0:F2}", summ);
 
             ExecuteCommand(CASH_IN_OR_OUT_COMMAND, parameters);
             HardwareLog.Logger.Info("FP550FiscalPrinterManager.InsertCash: Завершено");
@@ -251,9 +252,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
             foreach (CheckRow row in check.CheckRows)
             {
-                // Price and quantity use the current culture's default format. On a machine with a
-                // comma decimal separator this produces text like "A12,5*2".
-                string itemString = string.Format("{0}\tA{1}*{2}", row.GoodsName, row.Price, row.Qty);
+                // Price and quantity are written with a point whatever the machine's culture, for
+                // example "A12.5*2".
+                string itemString = string.Format(CultureInfo.InvariantCulture, "{0}\tA{1}*{2}", row.GoodsName, row.Price, row.Qty);
 
                 // Any other DiscountType is ignored, and the row is registered without a discount.
                 // Case 0 adds ";-5" for an amount, and case 1 adds ",-5" for a percentage.
@@ -264,14 +265,14 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                         case 0:
                             {
                                 HardwareLog.Logger.Info("Регистрация позиции продажи со скидкой в виде суммы");
-                                itemString += string.Format(";{0}", -row.DiscountValue);
+                                itemString += string.Format(CultureInfo.InvariantCulture, ";{0}", -row.DiscountValue);
 
                                 break;
                             }
                         case 1:
                             {
                                 HardwareLog.Logger.Info("Регистрация позиции продажи со скидкой в виде процентов");
-                                itemString += string.Format(",{0}", -row.DiscountValue);
+                                itemString += string.Format(CultureInfo.InvariantCulture, ",{0}", -row.DiscountValue);
 
                                 break;
                             }
@@ -286,11 +287,11 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             // For any other check type only the tab is sent, with no payment code or amount.
             if (check.CheckType == Common.FiscalCheckType.Sale)
             {
-                payString += string.Format("P{0:F2}", check.CashPayment);
+                payString += string.Format(CultureInfo.InvariantCulture, "P{0:F2}", check.CashPayment);
             }
             else if (check.CheckType == Common.FiscalCheckType.Return)
             {
-                payString += string.Format("C{0:F2}", check.CashPayment);
+                payString += string.Format(CultureInfo.InvariantCulture, "C{0:F2}", check.CashPayment);
             }
 
             HardwareLog.Logger.Info("Регистрация оплаты");
@@ -395,7 +396,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         public override void RemoveCash(decimal summ, string cashierName = null, string cashierPwd = null)
         {
             HardwareLog.Logger.Info("Изъятие наличных");
-            string parameters = string.Format("-{0:F2}", summ);
+            string parameters = string.Format(CultureInfo.InvariantCulture, "-{0:F2}", summ);
 
             ExecuteCommand(CASH_IN_OR_OUT_COMMAND, parameters);
         }
@@ -406,16 +407,16 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 // A missing product name falls back to the generic text "Возврат" so that the item
                 // line is never empty.
-                ExecuteCommand(ITEM_RETURN_COMMAND, string.Format("{0}\tA{1:F}*{2}", buyReturn.ProductName, buyReturn.Price, buyReturn.Qty));
+                ExecuteCommand(ITEM_RETURN_COMMAND, string.Format(CultureInfo.InvariantCulture, "{0}\tA{1:F}*{2}", buyReturn.ProductName, buyReturn.Price, buyReturn.Qty));
             }
             else
             {
-                ExecuteCommand(ITEM_RETURN_COMMAND, string.Format("{0}\tA{1:F}*{2}", "Возврат", buyReturn.Price, buyReturn.Qty));
+                ExecuteCommand(ITEM_RETURN_COMMAND, string.Format(CultureInfo.InvariantCulture, "{0}\tA{1:F}*{2}", "Возврат", buyReturn.Price, buyReturn.Qty));
             }
 
             // The return total is price times quantity, computed in double. Price 10.00 and
             // quantity 2 give "G-20.00".
-            ExecuteCommand(RETURN_COMMAND, string.Format("G-{0:F}", (double)buyReturn.Price * buyReturn.Qty));
+            ExecuteCommand(RETURN_COMMAND, string.Format(CultureInfo.InvariantCulture, "G-{0:F}", (double)buyReturn.Price * buyReturn.Qty));
         }
 
         public override void SetArts(List<Art> arts, int DepNum)
