@@ -386,7 +386,8 @@ namespace Atol.Drivers10.Fptr
 
         /// <summary>
         /// Checks the code as the register can offline: the GS1 form (01 + 14-digit GTIN + 21 + serial) and,
-        /// for a sale, that the code has not been sold already.
+        /// for a sale, that the code has not been sold already. Like the other operations, it uses up the
+        /// parameters set for it, the code among them.
         /// </summary>
         public int beginMarkingCodeValidation()
         {
@@ -403,7 +404,7 @@ namespace Atol.Drivers10.Fptr
             output[ValidationResult] = description.Length == 0 ? 15 : 0;
             checkedCode = code;
             codeAccepted = false;
-            return Ok();
+            return Done();
         }
 
         public int getMarkingCodeValidationStatus() => checkedCode == null ? Fail(94, "Проверка КМ не начата") : Ok();

@@ -84,9 +84,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// Loads the marking code parameters, runs the validation cycle with the register, then
-        /// writes back the validation result that the register itself reports, followed by the
-        /// processing mode.
+        /// Loads the marking code parameters, runs the validation cycle with the register, loads
+        /// the code parameters again (the validation uses them up), then writes back the
+        /// validation result that the register itself reports, followed by the processing mode.
         /// </summary>
         private void ApplyMarkingCode(CheckRow item, uint status)
         {
@@ -97,6 +97,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             // Точно запустили проверку
             HardwareLog.Logger.Info("Запуск проверки КМ через ККТ");
             ValidateMarkingCode(item);
+            fptr.setParam(65826, 256);
+            fptr.setParam(65760, item.MarkingCode);
+            fptr.setParam(65846, status);
             // Берём результат ККТ
             var kktResult = item.OnlineValidationResult;
             kktResult = fptr.getParamInt(65886);
@@ -551,6 +554,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 uint kktResult = fptr.getParamInt(65886);
                 fptr.setParam(65886, kktResult);
             }
+            // The validation uses up the code parameters, so they are set again for the registration.
+            fptr.setParam(65826, 256);
+            fptr.setParam(65760, item.MarkingCode);
+            fptr.setParam(65846, status);
 
             HardwareLog.Logger.Info("Драйвер Атол v10. Регистрация позиции");
             fptr.setParam(Constants.LIBFPTR_PARAM_COMMODITY_NAME, item.GoodsName);

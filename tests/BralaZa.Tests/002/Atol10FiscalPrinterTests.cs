@@ -59,6 +59,16 @@ namespace BralaZa.Tests.Hardware
         }
 
         [Fact]
+        public void MarkedRowWithIndustryInfoKeepsItsCode()
+        {
+            var check = Sale(420, 0);
+            check.CheckRows[1].IndustryInfo = "mode=1";
+            printer.PrintFiscalDocument(check);
+
+            Assert.Contains("КМ: 0104600000000017215abcdefg 93abcd [M+]", journals.Documents("atol10.txt").Single(d => d.StartsWith("КАССОВЫЙ ЧЕК")));
+        }
+
+        [Fact]
         public void ReturnPaysBackFromTheDrawerInTheGivenPaymentType()
         {
             printer.InsertCash(1000);
