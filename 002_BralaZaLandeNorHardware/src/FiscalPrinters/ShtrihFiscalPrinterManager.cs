@@ -524,10 +524,18 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
         public override void PrintFiscalDocument(FiscalCheck check, int password)
         {
-            // The given password replaces the stored one, but PrintFiscalDocument then overwrites
-            // it again from CashierPassword.
-            cashierPassword = password;
-            PrintFiscalDocument(check);
+            // PrintFiscalDocument reads the password from CashierPassword, so the given one stands
+            // there for this receipt and the stored one is put back afterwards.
+            string storedPassword = CashierPassword;
+            CashierPassword = password.ToString();
+            try
+            {
+                PrintFiscalDocument(check);
+            }
+            finally
+            {
+                CashierPassword = storedPassword;
+            }
         }
     }
 }

@@ -139,6 +139,11 @@ namespace BralaZa.Tests.Hardware
             FiscalPrinterManagerBase.CashierPassword = "кассир";
             Assert.Throws<ArgumentException>(() => printer.PrintFiscalDocument(Sale(250, 0)));
             Assert.Single(journals.Documents("shtrih.txt"));
+
+            // A password given with the receipt is used for that receipt alone.
+            printer.PrintFiscalDocument(Sale(250, 0), 5);
+            Assert.Contains("ОПЕРАТОР: 5", journals.Documents("shtrih.txt").Last());
+            Assert.Equal("кассир", FiscalPrinterManagerBase.CashierPassword);
         }
 
         [Fact]
