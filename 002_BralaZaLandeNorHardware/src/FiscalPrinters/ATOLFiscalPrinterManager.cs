@@ -42,7 +42,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                         throw new SystemException("Не удалось создать экземпляр класса драйвера");
                     }
                     HardwareLog.Logger.Info("Выполняем подключение к ФР. Порт: {0}", portName);
-                    ConnectToDevice(CashierName, CashierPassword, portName, 0);
+                    ConnectToDevice(cashierName, CashierPassword, portName, 0);
                 }
                 catch (Exception ex)
                 {
@@ -58,9 +58,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             
             CurrentDeviceIndex = index;
             HardwareLog.Logger.Info("Фискальник Атол. Указываем пароль кассира");
-            _fprnClass.InvokeMember("Password", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { CashierPassword });
+            _fprnClass.InvokeMember("Password", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { password });
             HardwareLog.Logger.Info("Фискальник Атол. Указываем имя кассира");
-            _fprnClass.InvokeMember("OperatorName", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { CashierName });
+            _fprnClass.InvokeMember("OperatorName", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { cashier });
             // Assumes the port name starts with three characters followed by the number. For
             // example, "COM3" gives "3". A name shorter than three characters makes Remove throw.
             string COMPort = portName.Remove(0, 3);
@@ -559,8 +559,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// Always writes the fixed names "1 отдел", "2 отдел" and "3 отдел" to caption purposes 36,
-        /// 37 and 38. The dep argument is not read, and the device stays in mode 4 afterwards.
+        /// Writes the names of the first three departments of the list to caption purposes 36, 37
+        /// and 38; a purpose the list does not reach gets its placeholder name, such as "3 отдел".
+        /// The device stays in mode 4 afterwards.
         /// </summary>
         public override void SetDepartaments(List<Departament> dep)
         {
@@ -570,17 +571,17 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             _fprnClass.InvokeMember("Password", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "30" });
             SetKKMMode(4);
             HardwareLog.Logger.Info("Фискальник Атол. Запись 1 отдела");
-            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "1 отдел" });
+            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { dep.Count > 0 ? dep[0].Name : "1 отдел" });
             _fprnClass.InvokeMember("CaptionPurpose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 36 });
             _fprnClass.InvokeMember("SetCaption", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при установке названия отдела.");
             HardwareLog.Logger.Info("Фискальник Атол. Запись 2 отдела");
-            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "2 отдел" });
+            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { dep.Count > 1 ? dep[1].Name : "2 отдел" });
             _fprnClass.InvokeMember("CaptionPurpose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 37 });
             _fprnClass.InvokeMember("SetCaption", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при установке названия отдела.");
             HardwareLog.Logger.Info("Фискальник Атол. Запись 3 отдела");
-            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "3 отдел" });
+            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { dep.Count > 2 ? dep[2].Name : "3 отдел" });
             _fprnClass.InvokeMember("CaptionPurpose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 38 });
             _fprnClass.InvokeMember("SetCaption", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при установке названия отдела.");
