@@ -651,14 +651,14 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// The value is parsed with the current culture, so "0.7" may fail on comma-decimal locales
-        /// and silently fall back to 0.7.
+        /// The value is read with a point as the decimal separator, such as "0.5", whatever the
+        /// machine's culture; a missing or unreadable value falls back to 0.7.
         /// </summary>
         private double GetAmanCheckScale()
         {
             var setting = ConfigurationManager.AppSettings["AmanCheckScale"];
             if (string.IsNullOrWhiteSpace(setting) ||
-                !double.TryParse(setting, out double value))
+                !double.TryParse(setting, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
             {
                 value = 0.7; // дефолт
             }

@@ -347,10 +347,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 			_fprnClass.InvokeMember("PrintBarcodeText", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 0 });
 			HardwareLog.Logger.Info("Фискальник Атол. Печатаем штрих");
             _fprnClass.InvokeMember("PrintBarcode", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
-            // PrintText checks the driver result itself, so an error from PrintBarcode surfaces at
-            // that check, before the CheckError below.
-            PrintText(barCode);
+            // Checked before PrintText, whose own driver call replaces the result code.
             CheckError("Ошибка при печати штрих-кода.");
+            PrintText(barCode);
             HardwareLog.Logger.Info("Фискальник Атол. Печать штрих-кода завершена.");
         }
 
@@ -594,9 +593,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
         /// <summary>
         /// Prints in mode 2 with the "30" password. Each row becomes a text line from
-        /// CreateSaleItemString, followed by its FreeField. The total printed is CashPayment only,
-        /// with two decimals; for example, 150.5 prints as "ИТОГО: 150.50". The method ends with
-        /// the programmed footer.
+        /// CreateSaleItemString, followed by its FreeField. The total printed is the cash, card and
+        /// non-cash payments together, with two decimals; for example, 150.5 prints as
+        /// "ИТОГО: 150.50". The method ends with the programmed footer.
         /// </summary>
         public override void PrintNonFiscalDocument(FiscalCheck check)
         {
@@ -615,7 +614,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     PrintText(item.FreeField);
                 }
             }
-            PrintText(string.Format("ИТОГО: {0:f2}", check.CashPayment));
+            PrintText(string.Format("ИТОГО: {0:f2}", check.CashPayment + check.CardPayment + check.BeznalPayment));
 			if (check.BarCode != 0)
 			{
 				PrintBarcode(check.BarCode.ToString());

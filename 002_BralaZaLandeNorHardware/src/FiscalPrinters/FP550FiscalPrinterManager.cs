@@ -142,6 +142,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 string error = this.GetOpenNonFiscalReceiptError(result);
                 HardwareLog.Logger.Info("FP550FiscalPrinterManager.PrintNonFiscalDocument: Ошибка открытия нефискаьного документа");
                 HardwareLog.Logger.Info("FP550FiscalPrinterManager.PrintNonFiscalDocument: {0}", error);
+                retVal = error;
             }
 
             return retVal;

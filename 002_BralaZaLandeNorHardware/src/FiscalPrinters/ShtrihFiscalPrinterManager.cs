@@ -208,10 +208,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         {
             HardwareLog.Logger.Info("Фискальник Штрих. Печать Z-отчета.");
             _FDrv.Password = cashierPassword;
-            // Z-report failures are only logged; the caller is not told.
             if (_FDrv.PrintReportWithCleaning() != 0)
             {
                 HardwareLog.Logger.Error(_FDrv.ResultCodeDescription);
+                throw new ArgumentException("Ошибка печати Z-отчета!");
             }
 
             HardwareLog.Logger.Info("Фискальник Штрих. Печать Z-отчета завершена.");
@@ -376,8 +376,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 }
             }
 
-            // The total shows only CashPayment, not card or non-cash amounts.
-            _FDrv.StringForPrinting = string.Format("ИТОГ: {0:f2} ", check.CashPayment);
+            // The total adds the cash, card and non-cash amounts.
+            _FDrv.StringForPrinting = string.Format("ИТОГ: {0:f2} ", check.CashPayment + check.CardPayment + check.BeznalPayment);
             if (_FDrv.PrintWideString() < 0)
             {
                 HardwareLog.Logger.Info("Фискальник Штрих. Ошибка при печати строки итога. {0}", _FDrv.ResultCodeDescription);
@@ -453,7 +453,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             OpenSession();
             _FDrv.Password = cashierPassword;
             _FDrv.Summ1 = summ;
-            // Cash operations throw on failure, unlike the reports, which only log.
+            // Cash operations throw on failure, as the Z report does; the X report only logs.
             if (_FDrv.CashIncome() != 0)
             {
                 HardwareLog.Logger.Error(_FDrv.ResultCodeDescription);
