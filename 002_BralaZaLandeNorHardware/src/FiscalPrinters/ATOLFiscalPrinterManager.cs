@@ -42,7 +42,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                         throw new SystemException("Не удалось создать экземпляр класса драйвера");
                     }
                     HardwareLog.Logger.Info("Выполняем подключение к ФР. Порт: {0}", portName);
-                    ConnectToDevice(CashierName, CashierPassword, portName, 0);
+                    ConnectToDevice(cashierName, CashierPassword, portName, 0);
                 }
                 catch (Exception ex)
                 {
@@ -58,9 +58,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             
             CurrentDeviceIndex = index;
             HardwareLog.Logger.Info("Фискальник Атол. Указываем пароль кассира");
-            _fprnClass.InvokeMember("Password", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { CashierPassword });
+            _fprnClass.InvokeMember("Password", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { password });
             HardwareLog.Logger.Info("Фискальник Атол. Указываем имя кассира");
-            _fprnClass.InvokeMember("OperatorName", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { CashierName });
+            _fprnClass.InvokeMember("OperatorName", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { cashier });
             // Assumes the port name starts with three characters followed by the number. For
             // example, "COM3" gives "3". A name shorter than three characters makes Remove throw.
             string COMPort = portName.Remove(0, 3);
@@ -166,14 +166,14 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// The value is sent through Summ, as in the sum-based methods, but the driver method
-        /// called is PercentsCharge.
+        /// The value is sent through Percents, as in PercentageDiscountRegistration, and the
+        /// driver method called is PercentsCharge.
         /// </summary>
         public void PercentsChargeRegistration(double summ, bool forAllCheck)
         {
             HardwareLog.Logger.Info("Фискальник Атол. Регистрация надбавки (сумма)");
             int destination = forAllCheck ? 0 : 1;
-            _fprnClass.InvokeMember("Summ", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { summ });
+            _fprnClass.InvokeMember("Percents", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { summ });
             _fprnClass.InvokeMember("Destination", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { destination });
             _fprnClass.InvokeMember("PercentsCharge", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при регистрации надбавки (сумма).");
@@ -220,12 +220,12 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 HardwareLog.Logger.Info("Фискальник Атол. E-mail/телефон клиента не указан");
             }
-            // Both attribute properties are set here, but WriteAttribute is not called in this
-            // branch.
             if (check.TaxType != Common.TaxType.NoSet)
             {
                 _fprnClass.InvokeMember("AttrNumber", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 1055 });
                 _fprnClass.InvokeMember("AttrValue", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { check.TaxType });
+                _fprnClass.InvokeMember("WriteAttribute", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
+                CheckError("Ошибка при установке системы налогообложения");
             }
             HardwareLog.Logger.Info("Фискальник Атол. Печать строк продажи.");
             // Each row sets its own discount and tax properties before being registered. Values
@@ -347,10 +347,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 			_fprnClass.InvokeMember("PrintBarcodeText", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 0 });
 			HardwareLog.Logger.Info("Фискальник Атол. Печатаем штрих");
             _fprnClass.InvokeMember("PrintBarcode", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
-            // PrintText checks the driver result itself, so an error from PrintBarcode surfaces at
-            // that check, before the CheckError below.
-            PrintText(barCode);
+            // Checked before PrintText, whose own driver call replaces the result code.
             CheckError("Ошибка при печати штрих-кода.");
+            PrintText(barCode);
             HardwareLog.Logger.Info("Фискальник Атол. Печать штрих-кода завершена.");
         }
 
@@ -390,6 +389,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             _fprnClass.InvokeMember("Summ", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { (double)summ });
             HardwareLog.Logger.Info("Фискальник Атол. Регистрируем изъятие");
             _fprnClass.InvokeMember("CashOutcome", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
+            CheckError("Ошибка при регистрации изъятия.");
             HardwareLog.Logger.Info("Фискальник Атол. Изъятие наличных завершено");
         }
 
@@ -558,8 +558,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// Always writes the fixed names "1 отдел", "2 отдел" and "3 отдел" to caption purposes 36,
-        /// 37 and 38. The dep argument is not read, and the device stays in mode 4 afterwards.
+        /// Writes the names of the first three departments of the list to caption purposes 36, 37
+        /// and 38; a purpose the list does not reach gets its placeholder name, such as "3 отдел".
+        /// The device stays in mode 4 afterwards.
         /// </summary>
         public override void SetDepartaments(List<Departament> dep)
         {
@@ -569,17 +570,17 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             _fprnClass.InvokeMember("Password", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "30" });
             SetKKMMode(4);
             HardwareLog.Logger.Info("Фискальник Атол. Запись 1 отдела");
-            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "1 отдел" });
+            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { dep.Count > 0 ? dep[0].Name : "1 отдел" });
             _fprnClass.InvokeMember("CaptionPurpose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 36 });
             _fprnClass.InvokeMember("SetCaption", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при установке названия отдела.");
             HardwareLog.Logger.Info("Фискальник Атол. Запись 2 отдела");
-            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "2 отдел" });
+            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { dep.Count > 1 ? dep[1].Name : "2 отдел" });
             _fprnClass.InvokeMember("CaptionPurpose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 37 });
             _fprnClass.InvokeMember("SetCaption", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при установке названия отдела.");
             HardwareLog.Logger.Info("Фискальник Атол. Запись 3 отдела");
-            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { "3 отдел" });
+            _fprnClass.InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { dep.Count > 2 ? dep[2].Name : "3 отдел" });
             _fprnClass.InvokeMember("CaptionPurpose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 38 });
             _fprnClass.InvokeMember("SetCaption", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             CheckError("Ошибка при установке названия отдела.");
@@ -592,9 +593,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
         /// <summary>
         /// Prints in mode 2 with the "30" password. Each row becomes a text line from
-        /// CreateSaleItemString, followed by its FreeField. The total printed is CashPayment only,
-        /// with two decimals; for example, 150.5 prints as "ИТОГО: 150.50". The method ends with
-        /// the programmed footer.
+        /// CreateSaleItemString, followed by its FreeField. The total printed is the cash, card and
+        /// non-cash payments together, with two decimals; for example, 150.5 prints as
+        /// "ИТОГО: 150.50". The method ends with the programmed footer.
         /// </summary>
         public override void PrintNonFiscalDocument(FiscalCheck check)
         {
@@ -613,7 +614,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     PrintText(item.FreeField);
                 }
             }
-            PrintText(string.Format("ИТОГО: {0:f2}", check.CashPayment));
+            PrintText(string.Format("ИТОГО: {0:f2}", check.CashPayment + check.CardPayment + check.BeznalPayment));
 			if (check.BarCode != 0)
 			{
 				PrintBarcode(check.BarCode.ToString());
@@ -677,9 +678,9 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 string resultDescription = GetResultDescription();
                 
-                // Code -3807 is excluded from the cancel attempt. CancelDocument calls CheckError
-                // itself, so a cancel that fails will throw from inside this method before the
-                // outer exception is built.
+                // Code -3807 is excluded from the cancel attempt. CancelDocument checks its own
+                // cancel without coming back here, so a cancel that fails will throw from inside
+                // this method before the outer exception is built.
                 if (resultCode != -3807)
 				{
 					CancelDocument(resultCode);
@@ -719,7 +720,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             {
                 HardwareLog.Logger.Info("Есть незакрытый чек, закрываем его");
                 _fprnClass.InvokeMember("CancelCheck", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
-                CheckError("Ошибка при отмене чека.");
+                if (GetResultCode() != 0)
+                {
+                    throw new SystemException("Ошибка при отмене чека." + Environment.NewLine + GetResultDescription());
+                }
 				HardwareLog.Logger.Info("Фискальник Атол. Переходим в режим выбора");
 				SetKKMMode(0);
 			}
