@@ -368,6 +368,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         public override void PrintZReport(string cashierName = null, string cashierPwd = null)
         {
             HardwareLog.Logger.Info("Фискальник Азимут. Печать Z-отчета.");
+            // A code left by an earlier call must not stop the shift close.
+            ResultCode = 0;
 
             //Если после открытия порта сессия закрыта, то запускаем ее
             if (!DayOpened())
@@ -377,8 +379,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 HardwareLog.Logger.Info("Фискальник Азимут. Сессия открыта.");
             }
 
-            // When the day is already open, StartSeans is skipped, and this test sees whatever
-            // ResultCode was last recorded before PrintZReport.
+            // When the day is already open, StartSeans is skipped and the code is still 0 here.
             if (ResultCode != 0)
             {
                 HardwareLog.Logger.Info("Фискальник Азимут. Ошибка открытия сессии! Код ошибки: " + ResultCode + " Описание ошибки: " + ErrorString);

@@ -84,6 +84,11 @@ namespace BralaZa.Tests.Hardware
             Assert.Contains("СУММА 1000.00\nВ КАССЕ 1000.00", docs[0]);
             Assert.StartsWith("ВЫПЛАТА", docs[1]);
             Assert.Contains("В КАССЕ 749.50", docs[1]);
+
+            // The refused payout's code does not keep the Z report from closing the open day.
+            printer.PrintZReport();
+            Assert.False(printer.DayOpened());
+            Assert.StartsWith("Z-ОТЧЕТ", Documents().Last());
         }
 
         [Fact]
