@@ -283,10 +283,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     catch (Exception ex)
                     {
                         HardwareLog.Logger.Error("Ошибка подключения к ФР Азимут! Ошибка: {0}", ex.Message);
-                        evt.Set();
-                        // The caught exception is stored so the constructor can rethrow it on the
-                        // calling thread.
+                        // The caught exception is stored before the constructor is released, so
+                        // it can rethrow it on the calling thread.
                         _connectToDEviceEx = ex;
+                        evt.Set();
                     }
                 }));
 
