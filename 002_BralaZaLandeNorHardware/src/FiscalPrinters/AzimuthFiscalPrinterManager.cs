@@ -1010,10 +1010,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 case 0x0003: description = "Неверное дата/время"; break;
                 case 0x0005: description = "Неверный пароль передачи данных!"; break;
                 case 0x0006: description = "Нет команды с таким номером!"; break;
-                // For code 0x0007 the session is started here and CheckError runs again on the
-                // StartSeans result. ResultCode then holds that inner result, but ErrorString is
-                // set to "Ошибок нет!" afterwards and Error fires a second time.
-                case 0x0007: description = "Ошибок нет!"; ResultCode = 0; CheckError(StartSeans()); break;
+                // For code 0x0007 the session is started here (CheckError runs on the StartSeans
+                // result and Error fires for it), but the command that got the code was not done,
+                // so ResultCode and ErrorString keep that code for the caller.
+                case 0x0007: description = "Сеанс не начат!"; CheckError(StartSeans()); ResultCode = errorCode; break;
                 case 0x0008: description = "Время изменилось больше чем на 24ч!"; break;
                 case 0x0009: description = "Превышена максимальная длина строкового поля!"; break;
                 case 0x000B: description = "Неправильная операция!"; break;
