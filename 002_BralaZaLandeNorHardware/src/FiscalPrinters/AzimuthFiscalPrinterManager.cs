@@ -1105,7 +1105,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     throw new ArgumentException(string.Format("ПНД отменен. Ошибка фискального регистратора PrintOEMCRLFDoc {0}", GetErrorDesc()));
                 }
             }
-            // The document is cut after the rows without a CloseFDoc call here.
+            // The document is closed and cut after the rows, as in the other non-fiscal documents.
+            CloseFDoc();
             FreeDocCutPlus(0x04);
             HardwareLog.Logger.Info("Фискальник Азимут. PrintArbitraryNonFiscalDocument. Печать произвольного документа завершена");
         }
