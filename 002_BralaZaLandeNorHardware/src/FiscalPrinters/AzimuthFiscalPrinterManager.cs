@@ -477,8 +477,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     CancelDocument();
 
                 }
-                // The length argument is fixed at 11 whatever the length of barStr.
-                CheckError(PrintBarcodeFDoc(0x45, 2, 150, 1, 2, 11, barStr));
+                // The length argument is the length of barStr, so the whole code is printed.
+                CheckError(PrintBarcodeFDoc(0x45, 2, 150, 1, 2, (byte)barStr.Length, barStr));
                 if (ResultCode != 0)
                 {
                     HardwareLog.Logger.Info("Фискальник Азимут. Ошибка при печати штрих-кода! Штрих-код: " + barStr + " Код ошибки: " + ResultCode + " Описание ошибки: " + ErrorString);

@@ -148,6 +148,11 @@ namespace BralaZa.Tests.Hardware
             Assert.StartsWith("НЕФИСКАЛЬНЫЙ ДОКУМЕНТ", docs[0]);
             Assert.Contains("[ШТРИХ-КОД 69: 000012345]", docs[0]);
             Assert.StartsWith("ЧЕК ПРОДАЖИ", docs[1]);
+
+            // The whole code is printed, whatever its length.
+            sale.IsLegosCodeFormat = true;
+            printer.PrintFiscalDocument(sale);
+            Assert.Contains("[ШТРИХ-КОД 69: A0012345000A]", Documents()[2]);
         }
     }
 }
