@@ -332,8 +332,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 // The password argument and index are not used. OpenDLL always gets the fixed
                 // password string and OEM flag 0.
                 CheckError(OpenDLL(cashier, "AERF", portName, 0));
-                // A nonzero OpenDLL code is only logged, not thrown. The constructor then returns
-                // normally with DeviceEnabled still false.
+                // A nonzero OpenDLL code is logged and thrown, so the constructor fails with it.
                 if (ResultCode == 0)
                 {
                     DeviceEnabled = true;
@@ -342,6 +341,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 else
                 {
                     HardwareLog.Logger.Info("Фискальник Азимут. Ошибка подключения библиотеки! Код ошибки: " + ResultCode.ToString());
+                    throw new ArgumentException("Фискальник Азимут. Ошибка подключения библиотеки! Код ошибки: " + ResultCode + " Описание ошибки: " + ErrorString);
                 }
             }
 
