@@ -59,20 +59,23 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
         {
             var pBuf = new byte[3];
             _CardNumber = string.Empty;
-            if (sphinxPtr != default(IntPtr))
+            // The reader is taken from the polling loop, which ends at its next pass without it;
+            // its current read is waited out, so only this read uses the reader.
+            var readerPtr = Interlocked.Exchange(ref sphinxPtr, IntPtr.Zero);
+            if (readerPtr != default(IntPtr))
             {
+                thread?.Join();
                 // The return code is ignored, so a failed read still reports a number built from
                 // zeroed bytes.
-                SphinxReader_SDK.SpnxReaderReceiveW26(sphinxPtr, pBuf, 10);
+                SphinxReader_SDK.SpnxReaderReceiveW26(readerPtr, pBuf, 10);
                 var firstPart = string.Format("{0}", pBuf[0]);
                 // Bytes 1 and 2 form a 16-bit number. Example: 0x12, 0x34 gives 18 × 256 + 52 =
                 // 4660.
                 var secondPart = string.Format("{0}", pBuf[1] * 256 + pBuf[2]);
                 _CardNumber = ConvertCardNumber(firstPart, secondPart).ToString();
                 var tempCardNumber = ProcessData();
-                // Closes the reader after one read, which also makes the polling loop exit at its
-                // next pass.
-                SphinxReader_SDK.SpnxReaderClose(ref sphinxPtr);
+                // Closes the reader after one read.
+                SphinxReader_SDK.SpnxReaderClose(ref readerPtr);
                 OnDataEvent(tempCardNumber, 0);
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using BralaZa.LandeNor.Hardware.CardReaders;
 using BralaZa.LandeNor.Hardware.FiscalPrinters;
 using Servers;
@@ -75,26 +76,68 @@ namespace BralaZa.Tests.Hardware
     /// <summary>SphinxReaderManager on the spnxreader.dll stand-in (stubs/SpnxReader), fed Wiegand-26 frames through a file.</summary>
     public class NativeSphinxReaderTests
     {
-        [Fact]
-        public void WiegandFrameBecomesTheCardNumber()
+        // Parity, facility 3, card 4660 (then 4661), parity.
+        const string Card4660 = "1" + "00000011" + "0001001000110100" + "1" + "\n", Card4661 = "1" + "00000011" + "0001001000110101" + "0" + "\n";
+
+        static void WithReader(string wire, Action<SphinxReaderManager, BlockingCollection<string>> run)
         {
-            string wire = Path.GetTempFileName();
             Environment.SetEnvironmentVariable("SPNXREADER_INPUT", wire);
             var cards = new BlockingCollection<string>();
             var reader = new SphinxReaderManager("COM4");
             try
             {
                 reader.DataRecived += (s, e) => cards.Add(e.Data);
-                // Parity, facility 3, card 4660, parity.
-                File.AppendAllText(wire, "1" + "00000011" + "0001001000110100" + "1" + "\n");
-
-                Assert.True(cards.TryTake(out string card, 3000), "no card was read");
-                Assert.Equal((65536 * 3 + 4660).ToString(), card);
+                run(reader, cards);
             }
             finally
             {
                 reader.Dispose();
                 Environment.SetEnvironmentVariable("SPNXREADER_INPUT", null);
+            }
+        }
+
+        [Fact]
+        public void WiegandFrameBecomesTheCardNumber()
+        {
+            string wire = Path.GetTempFileName();
+            try
+            {
+                WithReader(wire, (reader, cards) =>
+                {
+                    File.AppendAllText(wire, Card4660);
+                    Assert.True(cards.TryTake(out string card, 3000), "no card was read");
+                    Assert.Equal((65536 * 3 + 4660).ToString(), card);
+                });
+            }
+            finally
+            {
+                File.Delete(wire);
+            }
+        }
+
+        // Start takes the reader from the polling loop: it alone reads the next card, then closes the
+        // reader. Run at once, either could take the card, so a few rounds are run.
+        [Fact]
+        public void StartReadsOneCardInsteadOfThePollingLoop()
+        {
+            string wire = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            System.Diagnostics.Process.Start("mkfifo", wire).WaitForExit();
+            try
+            {
+                for (int round = 0; round < 3; round++)
+                    WithReader(wire, (reader, cards) =>
+                    {
+                        var start = new Thread(reader.Start) { IsBackground = true };
+                        start.Start();
+                        Thread.Sleep(300);
+                        File.WriteAllText(wire, Card4660 + Card4661);
+                        Assert.True(start.Join(3000), "Start read no card");
+                        Thread.Sleep(200);
+                        Assert.Equal(new[] { (65536 * 3 + 4660).ToString() }, cards.ToArray());
+                    });
+            }
+            finally
+            {
                 File.Delete(wire);
             }
         }
