@@ -65,18 +65,17 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
             if (readerPtr != default(IntPtr))
             {
                 thread?.Join();
-                // The return code is ignored, so a failed read still reports a number built from
-                // zeroed bytes.
-                SphinxReader_SDK.SpnxReaderReceiveW26(readerPtr, pBuf, 10);
+                // A failed read leaves the number empty and reports no card.
+                var received = SphinxReader_SDK.SpnxReaderReceiveW26(readerPtr, pBuf, 10);
                 var firstPart = string.Format("{0}", pBuf[0]);
                 // Bytes 1 and 2 form a 16-bit number. Example: 0x12, 0x34 gives 18 × 256 + 52 =
                 // 4660.
                 var secondPart = string.Format("{0}", pBuf[1] * 256 + pBuf[2]);
-                _CardNumber = ConvertCardNumber(firstPart, secondPart).ToString();
+                if (received) _CardNumber = ConvertCardNumber(firstPart, secondPart).ToString();
                 var tempCardNumber = ProcessData();
                 // Closes the reader after one read.
                 SphinxReader_SDK.SpnxReaderClose(ref readerPtr);
-                OnDataEvent(tempCardNumber, 0);
+                if (received) OnDataEvent(tempCardNumber, 0);
             }
         }
 

@@ -141,5 +141,23 @@ namespace BralaZa.Tests.Hardware
                 File.Delete(wire);
             }
         }
+
+        // The wire goes away during Start's read, as when the reader is unplugged: the wire is the
+        // file of a process that then ends, so the read fails; no card is reported.
+        [Fact]
+        public void StartReportsNoCardWhenItsReadFails()
+        {
+            var wireOwner = System.Diagnostics.Process.Start("sleep", "60");
+            WithReader("/proc/" + wireOwner.Id + "/cmdline", (reader, cards) =>
+            {
+                var start = new Thread(reader.Start) { IsBackground = true };
+                start.Start();
+                Thread.Sleep(300);
+                wireOwner.Kill();
+                wireOwner.WaitForExit();
+                Assert.True(start.Join(3000), "Start did not end");
+                Assert.Empty(cards);
+            });
+        }
     }
 }
