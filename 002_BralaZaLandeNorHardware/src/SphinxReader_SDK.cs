@@ -19,6 +19,7 @@ namespace BralaZa.LandeNor.Hardware
 
         // bool _cdecl SpnxReaderReceiveW26(SPNXREADER_HANDLE* xHandle, unsigned char* sbuf, int nBufferSize)
         [DllImport("spnxreader.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool SpnxReaderReceiveW26(System.IntPtr xHandle, [MarshalAs(UnmanagedType.LPArray)] byte[] sbuf, int nBufferSize);
 
         // int _cdecl SpnxReaderReceiveW26T(SPNXREADER_HANDLE* xHandle, unsigned char* sbuf, int nBufferSize, int nTimeout);

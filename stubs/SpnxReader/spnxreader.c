@@ -6,6 +6,7 @@
  * data bytes: facility, number high, number low. */
 #include <fcntl.h>
 #include <poll.h>
+#include <stdbool.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
@@ -104,7 +105,7 @@ int SpnxReaderReceiveW26T(SPNXREADER_HANDLE *h, unsigned char *sbuf, int size, i
     }
 }
 
-int SpnxReaderReceiveW26(SPNXREADER_HANDLE *h, unsigned char *sbuf, int size)
+bool SpnxReaderReceiveW26(SPNXREADER_HANDLE *h, unsigned char *sbuf, int size)
 {
     return SpnxReaderReceiveW26T(h, sbuf, size, -1) == 1;
 }
