@@ -11,6 +11,7 @@ namespace BralaZa.LandeNor.Hardware
     {
         // bool _cdecl SpnxReaderOpen(SPNXREADER_HANDLE** pxHandle);
         [DllImport("spnxreader.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool SpnxReaderOpen(ref System.IntPtr pxHandle);
 
         // void _cdecl SpnxReaderClose(SPNXREADER_HANDLE** pxHandle);

@@ -20,7 +20,7 @@ typedef struct {
     int len;
 } SPNXREADER_HANDLE;
 
-int SpnxReaderOpen(SPNXREADER_HANDLE **h)
+bool SpnxReaderOpen(SPNXREADER_HANDLE **h)
 {
     const char *path = getenv("SPNXREADER_INPUT");
     struct stat st;
