@@ -31,12 +31,15 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
             CardReaderManagerBase.Error = string.Empty;
             try
             {
-                // The polling thread starts only if the reader opens; on failure nothing is
-                // reported.
+                // The polling thread starts only if the reader opens; on failure Error says so.
                 if (SphinxReader_SDK.SpnxReaderOpen(ref sphinxPtr))
                 {
                     thread = new Thread(StartWhile) { IsBackground = true };
                     thread.Start();
+                }
+                else
+                {
+                    CardReaderManagerBase.Error = "Ошибка подключения сканера.";
                 }
             }
             catch (Exception ex)
