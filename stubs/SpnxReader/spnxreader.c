@@ -6,6 +6,7 @@
  * data bytes: facility, number high, number low. */
 #include <fcntl.h>
 #include <poll.h>
+#include <stdbool.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
@@ -19,7 +20,7 @@ typedef struct {
     int len;
 } SPNXREADER_HANDLE;
 
-int SpnxReaderOpen(SPNXREADER_HANDLE **h)
+bool SpnxReaderOpen(SPNXREADER_HANDLE **h)
 {
     const char *path = getenv("SPNXREADER_INPUT");
     struct stat st;
@@ -104,7 +105,7 @@ int SpnxReaderReceiveW26T(SPNXREADER_HANDLE *h, unsigned char *sbuf, int size, i
     }
 }
 
-int SpnxReaderReceiveW26(SPNXREADER_HANDLE *h, unsigned char *sbuf, int size)
+bool SpnxReaderReceiveW26(SPNXREADER_HANDLE *h, unsigned char *sbuf, int size)
 {
     return SpnxReaderReceiveW26T(h, sbuf, size, -1) == 1;
 }

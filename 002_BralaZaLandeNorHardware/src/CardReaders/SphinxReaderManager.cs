@@ -31,12 +31,15 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
             CardReaderManagerBase.Error = string.Empty;
             try
             {
-                // The polling thread starts only if the reader opens; on failure nothing is
-                // reported.
+                // The polling thread starts only if the reader opens; on failure Error says so.
                 if (SphinxReader_SDK.SpnxReaderOpen(ref sphinxPtr))
                 {
                     thread = new Thread(StartWhile) { IsBackground = true };
                     thread.Start();
+                }
+                else
+                {
+                    CardReaderManagerBase.Error = "Ошибка подключения сканера.";
                 }
             }
             catch (Exception ex)
@@ -59,21 +62,23 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
         {
             var pBuf = new byte[3];
             _CardNumber = string.Empty;
-            if (sphinxPtr != default(IntPtr))
+            // The reader is taken from the polling loop, which ends at its next pass without it;
+            // its current read is waited out, so only this read uses the reader.
+            var readerPtr = Interlocked.Exchange(ref sphinxPtr, IntPtr.Zero);
+            if (readerPtr != default(IntPtr))
             {
-                // The return code is ignored, so a failed read still reports a number built from
-                // zeroed bytes.
-                SphinxReader_SDK.SpnxReaderReceiveW26(sphinxPtr, pBuf, 10);
+                thread?.Join();
+                // A failed read leaves the number empty and reports no card.
+                var received = SphinxReader_SDK.SpnxReaderReceiveW26(readerPtr, pBuf, 10);
                 var firstPart = string.Format("{0}", pBuf[0]);
                 // Bytes 1 and 2 form a 16-bit number. Example: 0x12, 0x34 gives 18 × 256 + 52 =
                 // 4660.
                 var secondPart = string.Format("{0}", pBuf[1] * 256 + pBuf[2]);
-                _CardNumber = ConvertCardNumber(firstPart, secondPart).ToString();
+                if (received) _CardNumber = ConvertCardNumber(firstPart, secondPart).ToString();
                 var tempCardNumber = ProcessData();
-                // Closes the reader after one read, which also makes the polling loop exit at its
-                // next pass.
-                SphinxReader_SDK.SpnxReaderClose(ref sphinxPtr);
-                OnDataEvent(tempCardNumber, 0);
+                // Closes the reader after one read.
+                SphinxReader_SDK.SpnxReaderClose(ref readerPtr);
+                if (received) OnDataEvent(tempCardNumber, 0);
             }
         }
 

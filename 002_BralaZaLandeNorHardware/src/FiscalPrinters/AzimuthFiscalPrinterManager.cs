@@ -283,10 +283,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     catch (Exception ex)
                     {
                         HardwareLog.Logger.Error("Ошибка подключения к ФР Азимут! Ошибка: {0}", ex.Message);
-                        evt.Set();
-                        // The caught exception is stored so the constructor can rethrow it on the
-                        // calling thread.
+                        // The caught exception is stored before the constructor is released, so
+                        // it can rethrow it on the calling thread.
                         _connectToDEviceEx = ex;
+                        evt.Set();
                     }
                 }));
 
@@ -332,8 +332,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 // The password argument and index are not used. OpenDLL always gets the fixed
                 // password string and OEM flag 0.
                 CheckError(OpenDLL(cashier, "AERF", portName, 0));
-                // A nonzero OpenDLL code is only logged, not thrown. The constructor then returns
-                // normally with DeviceEnabled still false.
+                // A nonzero OpenDLL code is logged and thrown, so the constructor fails with it.
                 if (ResultCode == 0)
                 {
                     DeviceEnabled = true;
@@ -342,6 +341,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 else
                 {
                     HardwareLog.Logger.Info("Фискальник Азимут. Ошибка подключения библиотеки! Код ошибки: " + ResultCode.ToString());
+                    throw new ArgumentException("Фискальник Азимут. Ошибка подключения библиотеки! Код ошибки: " + ResultCode + " Описание ошибки: " + ErrorString);
                 }
             }
 
@@ -368,6 +368,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         public override void PrintZReport(string cashierName = null, string cashierPwd = null)
         {
             HardwareLog.Logger.Info("Фискальник Азимут. Печать Z-отчета.");
+            // A code left by an earlier call must not stop the shift close.
+            ResultCode = 0;
 
             //Если после открытия порта сессия закрыта, то запускаем ее
             if (!DayOpened())
@@ -377,8 +379,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 HardwareLog.Logger.Info("Фискальник Азимут. Сессия открыта.");
             }
 
-            // When the day is already open, StartSeans is skipped, and this test sees whatever
-            // ResultCode was last recorded before PrintZReport.
+            // When the day is already open, StartSeans is skipped and the code is still 0 here.
             if (ResultCode != 0)
             {
                 HardwareLog.Logger.Info("Фискальник Азимут. Ошибка открытия сессии! Код ошибки: " + ResultCode + " Описание ошибки: " + ErrorString);
@@ -476,8 +477,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     CancelDocument();
 
                 }
-                // The length argument is fixed at 11 whatever the length of barStr.
-                CheckError(PrintBarcodeFDoc(0x45, 2, 150, 1, 2, 11, barStr));
+                // The length argument is the length of barStr, so the whole code is printed.
+                CheckError(PrintBarcodeFDoc(0x45, 2, 150, 1, 2, (byte)barStr.Length, barStr));
                 if (ResultCode != 0)
                 {
                     HardwareLog.Logger.Info("Фискальник Азимут. Ошибка при печати штрих-кода! Штрих-код: " + barStr + " Код ошибки: " + ResultCode + " Описание ошибки: " + ErrorString);
@@ -1009,10 +1010,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 case 0x0003: description = "Неверное дата/время"; break;
                 case 0x0005: description = "Неверный пароль передачи данных!"; break;
                 case 0x0006: description = "Нет команды с таким номером!"; break;
-                // For code 0x0007 the session is started here and CheckError runs again on the
-                // StartSeans result. ResultCode then holds that inner result, but ErrorString is
-                // set to "Ошибок нет!" afterwards and Error fires a second time.
-                case 0x0007: description = "Ошибок нет!"; ResultCode = 0; CheckError(StartSeans()); break;
+                // For code 0x0007 the session is started here (CheckError runs on the StartSeans
+                // result and Error fires for it), but the command that got the code was not done,
+                // so ResultCode and ErrorString keep that code for the caller.
+                case 0x0007: description = "Сеанс не начат!"; CheckError(StartSeans()); ResultCode = errorCode; break;
                 case 0x0008: description = "Время изменилось больше чем на 24ч!"; break;
                 case 0x0009: description = "Превышена максимальная длина строкового поля!"; break;
                 case 0x000B: description = "Неправильная операция!"; break;
@@ -1104,7 +1105,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     throw new ArgumentException(string.Format("ПНД отменен. Ошибка фискального регистратора PrintOEMCRLFDoc {0}", GetErrorDesc()));
                 }
             }
-            // The document is cut after the rows without a CloseFDoc call here.
+            // The document is closed and cut after the rows, as in the other non-fiscal documents.
+            CloseFDoc();
             FreeDocCutPlus(0x04);
             HardwareLog.Logger.Info("Фискальник Азимут. PrintArbitraryNonFiscalDocument. Печать произвольного документа завершена");
         }
