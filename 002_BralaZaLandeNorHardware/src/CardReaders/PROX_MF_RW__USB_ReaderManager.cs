@@ -31,10 +31,10 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
                 var resNumber = "";
                 for (int i = tempRes.Length - 2; i >= 0; i -= 2)
                 {
-                    // Each byte is appended in decimal with no padding. Example: "0A01" gives "1"
-                    // then "10", producing "110"; different byte values can produce the same
-                    // string.
-                    resNumber += Convert.ToInt32(tempRes.Substring(i, 2), 16).ToString();
+                    // Each byte is appended in decimal as three digits. Example: "0A01" gives "001"
+                    // then "010", producing "001010", so different byte values never produce the
+                    // same string.
+                    resNumber += Convert.ToInt32(tempRes.Substring(i, 2), 16).ToString("D3");
                 }
                 HardwareLog.Logger.Info(string.Format("Считыватель карт PROX MF_RW_USB. Данные с порта: {0}. После преобразования: {1}", buff, resNumber.ToString()));
                 return resNumber.ToString();

@@ -87,8 +87,8 @@ namespace BralaZa.LandeNor.Hardware.CheckPrinters
                 _Printer.PrintNormal(2, string.Format("ИТОГО:   {0:C}" + Environment.NewLine, summ));
 
                 // The barcode is printed with the fixed OPOS symbology, size and alignment values
-                // given here.
-                _Printer.PrintBarCode(2, barCode, 110, 600, 400, -2, 2);
+                // given here, its text below it (PTR_BC_TEXT_BELOW).
+                _Printer.PrintBarCode(2, barCode, 110, 600, 400, -2, -13);
 
                 _Printer.CutPaper(95);
             }

@@ -60,11 +60,12 @@ namespace BralaZa.LandeNor.Hardware.SaleDisplays
             if (_CLSThread == null || !_CLSThread.IsAlive)
             {
                 _CLSThread = new Thread(new ThreadStart(StartCLSThread));
+                // Calling Start on a thread that has already run throws, so the thread is only
+                // recreated and started once the previous one has finished; a running one keeps
+                // going with the new frequency.
+                _CLSThread.IsBackground = true;
+                _CLSThread.Start();
             }
-            // Calling Start on a thread that has already run throws, so the thread is only
-            // recreated once the previous one has finished.
-            _CLSThread.IsBackground = true;
-            _CLSThread.Start();
         }
 
         public void StopCLS()
@@ -86,11 +87,19 @@ namespace BralaZa.LandeNor.Hardware.SaleDisplays
                     // time; with freqCLS 30 it comes between 30 and 35 seconds.
                     if ((DateTime.Now - _LastCLSTime).TotalSeconds >= _FreqCLS)
                     {
-                        CLS();
-                        ShowGreeting();
-                        // Reset only after a clear, so a single message causes a single clear and
-                        // greeting.
-                        _IsNeedCLS = false;
+                        try
+                        {
+                            CLS();
+                            ShowGreeting();
+                            // Reset only after a clear, so a single message causes a single clear
+                            // and greeting; a failed clear is tried again on the next check.
+                            _IsNeedCLS = false;
+                        }
+                        catch (Exception ex)
+                        {
+                            HardwareLog.Logger.Error("Дисплей покупателя База. Ошибка очистки дисплея! " + ex.Message);
+                            Error = ex.Message;
+                        }
                     }
                 }
                 Thread.Sleep(5000);

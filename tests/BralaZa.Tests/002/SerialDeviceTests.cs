@@ -40,6 +40,25 @@ namespace BralaZa.Tests.Hardware
         }
 
         [Fact]
+        public void GigatekClearingThreadStartsOnceAndOutlivesAFailedWrite()
+        {
+            if (!SerialPty.InChild(GetType())) return;
+            using (var pty = new SerialPty())
+            {
+                var display = new GigatekDisplayManager(pty.Port);
+                DisplayManagerBase.Error = null;
+                display.DisplayMessage(CursorPosition.TopLeftCorner, "A");
+                pty.Unplug();
+                // The clear is due at once and its write fails; a second start finds the thread running.
+                display.StartCLS(0);
+                display.StartCLS(0);
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => DisplayManagerBase.Error != null, 3000));
+                ((System.IDisposable)display).Dispose();
+                display.Dispose();
+            }
+        }
+
+        [Fact]
         public void KsyReaderPassesTheCardNumberThrough()
         {
             if (!SerialPty.InChild(GetType())) return;
@@ -56,8 +75,10 @@ namespace BralaZa.Tests.Hardware
             using (var reader = new PROX_MF_RW__USB_ReaderManager(pty.Port))
             {
                 // Lead character, card bytes D3 4A 1B 2C, two check characters, CR LF; bytes taken last first.
-                Assert.Equal("442774211", pty.DeviceSends(reader, "*D34A1B2C5F\r\n"));
+                Assert.Equal("044027074211", pty.DeviceSends(reader, "*D34A1B2C5F\r\n"));
                 Assert.Equal("", CardReaderManagerBase.Error);
+                // Bytes 0B 01 and 01 0B are different cards.
+                Assert.NotEqual(pty.DeviceSends(reader, "*010B5F\r\n"), pty.DeviceSends(reader, "*0B015F\r\n"));
             }
         }
 

@@ -69,6 +69,13 @@ namespace BralaZa.Tests.Hardware
             return data;
         }
 
+        /// <summary>Pulls the cable: the manager's port stays open, but nothing can be written through it.</summary>
+        public void Unplug()
+        {
+            socat.Kill();
+            socat.WaitForExit();
+        }
+
         public void Dispose()
         {
             Device?.Close();
