@@ -161,17 +161,19 @@ namespace BralaZa.LandeNor.Hardware
         {
             if (!string.IsNullOrEmpty(data))
             {
-                if (DataRecived != null)
+                // Taken once, so a handler removed on another thread meanwhile cannot leave it null.
+                var dataRecived = DataRecived;
+                if (dataRecived != null)
                 {
                     // Lock details are passed only when all three are given; otherwise only Data
                     // is set.
                     if (NumberLock != 0 && IsClose != null && BatteryLevel != null)
                     {
-                        DataRecived(this, new DataRecivedEventArgs { Data = data, NumberLock = NumberLock, IsClose = IsClose, BatteryLevel = BatteryLevel });
+                        dataRecived(this, new DataRecivedEventArgs { Data = data, NumberLock = NumberLock, IsClose = IsClose, BatteryLevel = BatteryLevel });
                     }
                     else
                     {
-                        DataRecived(this, new DataRecivedEventArgs { Data = data });
+                        dataRecived(this, new DataRecivedEventArgs { Data = data });
                     }
                 }
             }

@@ -81,13 +81,14 @@ namespace BralaZa.LandeNor.Hardware
                 if (!StartDocPrinter(hPrinter, 1, di))
                 {
                     LogWin32Error(log, "StartDocPrinter");
-                    // Early returns still reach the finally that closes the printer handle, but do
-                    // not end a started document.
+                    // Early returns still reach the finally that closes the printer handle; one
+                    // after the document has started ends the document first.
                     return;
                 }
                 if (!StartPagePrinter(hPrinter))
                 {
                     LogWin32Error(log, "StartPagePrinter");
+                    EndDocPrinter(hPrinter);
                     return;
                 }
 
@@ -149,6 +150,7 @@ namespace BralaZa.LandeNor.Hardware
                 if (!StartPagePrinter(hPrinter))
                 {
                     LogWin32Error(log, "StartPagePrinter");
+                    EndDocPrinter(hPrinter);
                     return;
                 }
 

@@ -31,8 +31,8 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
                 // Reads whatever bytes are buffered right now as ASCII; a card number split across
                 // two reads arrives in pieces.
                 var readBuffer = new byte[_ComPort.BytesToRead];
-                _ComPort.Read(readBuffer, 0, _ComPort.BytesToRead);
-                return Encoding.ASCII.GetString(readBuffer);
+                int count = _ComPort.Read(readBuffer, 0, readBuffer.Length);
+                return Encoding.ASCII.GetString(readBuffer, 0, count);
             }
             catch (Exception ex)
             {

@@ -60,6 +60,7 @@ namespace BralaZa.LandeNor.Hardware.SaleDisplays
             if (_CLSThread == null || !_CLSThread.IsAlive)
             {
                 _CLSThread = new Thread(new ThreadStart(StartCLSThread));
+                _IsCLSThreadStop = false;
                 // Calling Start on a thread that has already run throws, so the thread is only
                 // recreated and started once the previous one has finished; a running one keeps
                 // going with the new frequency.
@@ -87,13 +88,16 @@ namespace BralaZa.LandeNor.Hardware.SaleDisplays
                     // time; with freqCLS 30 it comes between 30 and 35 seconds.
                     if ((DateTime.Now - _LastCLSTime).TotalSeconds >= _FreqCLS)
                     {
+                        DateTime clearedMessageTime = _LastCLSTime;
                         try
                         {
                             CLS();
                             ShowGreeting();
                             // Reset only after a clear, so a single message causes a single clear
-                            // and greeting; a failed clear is tried again on the next check.
-                            _IsNeedCLS = false;
+                            // and greeting; a failed clear is tried again on the next check, and a
+                            // message shown meanwhile keeps its own clear.
+                            if (_LastCLSTime == clearedMessageTime)
+                                _IsNeedCLS = false;
                         }
                         catch (Exception ex)
                         {

@@ -57,8 +57,8 @@ namespace BralaZa.LandeNor.Hardware.Scanners
 
         public override void ConnectToDevice(string ComPortName)
         {
-            // This clears the card reader's static error, not this class's Error.
-            Hardware.CardReaders.CardReaderManagerBase.Error = string.Empty;
+            // A new connection attempt clears the scanner's earlier error.
+            Error = string.Empty;
             HardwareLog.Logger.Info("Менеджер устройств. Соединение с устройством. Порт: " + ComPortName);
 
             this.ComPortName = ComPortName;

@@ -77,6 +77,7 @@ namespace BralaZa.LandeNor.Hardware.Аcquiring
                 obj.Clear();
                 return true;
             }
+            obj.Clear();
             throw new ArgumentException($"Пинпад Сбербанк {nameof(CloseDay)}(). Закрытие не удалось, функция оплаты вернула код {result} ");
         }
 
