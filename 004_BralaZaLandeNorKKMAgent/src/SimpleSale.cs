@@ -472,13 +472,16 @@ namespace BralaZa.LandeNor.KKMAgent
                 card = 0;
 
             // Cash follows the full total while card reads zero and cash reads zero, is unparsable
-            // or still holds the form's own prefill (the previous total). A sum the cashier typed,
-            // or a card part, is left unchanged by new positions.
+            // or still holds the form's own prefill (the previous total). Otherwise the card part
+            // stays (capped at the new total) and cash takes the rest, so the payments keep
+            // matching the total.
             if (card == 0 && (cash == 0 || cash == previousTotal))
             {
                 cashPaymentTextBox.Text = total.ToString("0.00");
                 cardPaymentTextBox.Text = "0.00";
             }
+            else
+                CardPaymentTextBox_TextChanged(null, null);
         }
 
         private decimal ParseDecimalSafe(string value)
@@ -535,7 +538,8 @@ namespace BralaZa.LandeNor.KKMAgent
         /// <summary>
         /// Card is capped at the total and cash takes the rest. With a total of 1000.00, card 300
         /// gives cash 700.00, and card 1500 becomes card 1000.00 with cash 0.00. Unparsable text
-        /// counts as 0.
+        /// counts as 0. The box being typed in is rewritten only when its sum is capped, so the
+        /// caret stays where the cashier types.
         /// </summary>
         private void CardPaymentTextBox_TextChanged(object sender, EventArgs e)
         {
@@ -548,11 +552,13 @@ namespace BralaZa.LandeNor.KKMAgent
                 var card = ParseDecimalSafe(cardPaymentTextBox.Text);
 
                 if (card > total)
+                {
                     card = total;
+                    cardPaymentTextBox.Text = card.ToString("0.00");
+                }
 
                 var cash = total - card;
 
-                cardPaymentTextBox.Text = card.ToString("0.00");
                 cashPaymentTextBox.Text = cash.ToString("0.00");
             }
             finally
@@ -575,11 +581,13 @@ namespace BralaZa.LandeNor.KKMAgent
                 var cash = ParseDecimalSafe(cashPaymentTextBox.Text);
 
                 if (cash > total)
+                {
                     cash = total;
+                    cashPaymentTextBox.Text = cash.ToString("0.00");
+                }
 
                 var card = total - cash;
 
-                cashPaymentTextBox.Text = cash.ToString("0.00");
                 cardPaymentTextBox.Text = card.ToString("0.00");
             }
             finally

@@ -76,6 +76,38 @@ namespace BralaZa.Tests.KKMAgent
         }
 
         [Fact]
+        public void MenuSalePaymentsFollowTheTotalAndTakeTypedAmounts()
+        {
+            using (var agent = StartWithCatalog())
+            {
+                string[] payments = null;
+                agent.OnDialog<SimpleSale>(f =>
+                {
+                    var card = AgentHost.Field<TextBox>(f, "cardPaymentTextBox");
+                    Pick(f, "4600000000024");
+                    AgentHost.Field<Button>(f, "addPositionBtn").PerformClick();
+                    // Typed key by key, as a cashier does.
+                    card.SelectAll();
+                    foreach (char key in "30")
+                        card.SelectedText = key.ToString();
+                    Pick(f, "4600000000024");
+                    AgentHost.Field<NumericUpDown>(f, "qtyNumericUpDown").Value = 2;
+                    AgentHost.Field<Button>(f, "addPositionBtn").PerformClick();
+                    var cash = AgentHost.Field<TextBox>(f, "cashPaymentTextBox");
+                    payments = new[] { card.Text, cash.Text, null };
+                    AgentHost.Field<DataGridView>(f, "receiptGrid").Rows[1].Selected = true;
+                    AgentHost.Field<Button>(f, "removePositionBtn").PerformClick();
+                    payments[2] = cash.Text;
+                    f.Close();
+                });
+                agent.ClickMenu("createSaleToolStripMenuItem");
+
+                Assert.Equal("30", payments[0]);
+                Assert.Equal(new[] { 120m, 20m }, payments.Skip(1).Select(p => decimal.Parse(p)));
+            }
+        }
+
+        [Fact]
         public void MenuCashReturnAndReportsArePrinted()
         {
             using (var agent = StartWithCatalog())
