@@ -334,7 +334,11 @@ namespace BralaZa.LandeNor.KKMAgent
             }
 
             // На этот момент цена могла уже измениться, если ПиОТ предложил suggestedPrice
-            var salePrice = decimal.Parse(priceTextBox.Text);
+            if (!decimal.TryParse(priceTextBox.Text, out var salePrice))
+            {
+                MessageBox.Show("Введите цену товара.");
+                return;
+            }
 
             // 13 is used only when there is no ini file. With an ini file, TryParse writes 0 into
             // taxNum if the key is missing or not an integer.
@@ -494,21 +498,36 @@ namespace BralaZa.LandeNor.KKMAgent
         private PiotCheckResponseDto CheckMarkingViaAgent(string markingCode, decimal salePrice)
         {
             string url = null;
-            using (var http = new HttpClient())
+            try
             {
-                string serverPort = _iniFile.ReadINI("Default", "ServerPort");
-                // The check goes to a local agent on the configured port. The body carries the
-                // normalized code and the line sum.
-                url = "http://127.0.0.1:" + serverPort + "/hardware/checkMarkingCodeViaTspiot";
-                var content = new StringContent(
-                    JsonConvert.SerializeObject(new { markingCode = markingCode, salePrice = salePrice }),
-                    Encoding.UTF8,
-                    "application/json");
+                using (var http = new HttpClient())
+                {
+                    string serverPort = _iniFile.ReadINI("Default", "ServerPort");
+                    // The check goes to a local agent on the configured port. The body carries the
+                    // normalized code and the line sum.
+                    url = "http://127.0.0.1:" + serverPort + "/hardware/checkMarkingCodeViaTspiot";
+                    var content = new StringContent(
+                        JsonConvert.SerializeObject(new { markingCode = markingCode, salePrice = salePrice }),
+                        Encoding.UTF8,
+                        "application/json");
 
-                var responseText = http.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result;
-                // The agent's JSON is read into PiotCheckResponseDto. The success, grayZone,
-                // suggestedPrice and userMessage fields drive the logic above.
-                return JsonConvert.DeserializeObject<PiotCheckResponseDto>(responseText);
+                    var responseText = http.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result;
+                    // The agent's JSON is read into PiotCheckResponseDto. The success, grayZone,
+                    // suggestedPrice and userMessage fields drive the logic above; an empty reply
+                    // counts as a failed check.
+                    return JsonConvert.DeserializeObject<PiotCheckResponseDto>(responseText)
+                           ?? new PiotCheckResponseDto { userMessage = "Агент не вернул результат проверки кода маркировки." };
+                }
+            }
+            catch (Exception ex)
+            {
+                // No agent on the port, a reply that is not the agent's JSON or no ini file: the
+                // check fails and the code is not added.
+                return new PiotCheckResponseDto
+                {
+                    success = false,
+                    userMessage = "Ошибка проверки кода маркировки через агент: " + (ex.InnerException ?? ex).Message
+                };
             }
         }
 

@@ -108,6 +108,44 @@ namespace BralaZa.Tests.KKMAgent
         }
 
         [Fact]
+        public void MenuSaleRefusesAnItemWithoutPriceOrWithoutTheAgentsCheck()
+        {
+            using (var agent = StartWithCatalog())
+            {
+                agent.AnswerMessageBox(DialogResult.Yes);
+                agent.ClickMenu("serverStopToolStripMenuItem");
+                int rows = -1, answered = 0;
+                Exception error = null;
+                // Posted to the form's loop, so that the message boxes it shows are answered.
+                agent.OnDialog<SimpleSale>(f => f.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        Pick(f, "4600000000024");
+                        AgentHost.Field<TextBox>(f, "priceTextBox").Clear();
+                        agent.AnswerMessageBox(DialogResult.OK, text => answered++);
+                        AgentHost.Field<Button>(f, "addPositionBtn").PerformClick();
+                        Pick(f, "4600000000017");
+                        AgentHost.Field<TextBox>(f, "markingCodeTextBox").Text = MarkingJobsTests.Code;
+                        agent.AnswerMessageBox(DialogResult.OK, text => answered++);
+                        AgentHost.Field<Button>(f, "addPositionBtn").PerformClick();
+                        rows = AgentHost.Field<DataGridView>(f, "receiptGrid").Rows.Count;
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    f.Close();
+                })));
+                agent.ClickMenu("createSaleToolStripMenuItem");
+
+                Assert.Null(error);
+                Assert.Equal(0, rows);
+                Assert.Equal(2, answered);
+            }
+        }
+
+        [Fact]
         public void MenuCashReturnAndReportsArePrinted()
         {
             using (var agent = StartWithCatalog())
