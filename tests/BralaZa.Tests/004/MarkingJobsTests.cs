@@ -17,6 +17,7 @@ namespace BralaZa.Tests.KKMAgent
     {
         public const string Code = "0104600000000017215abcdefghijkl\u001d93abcd";
         const string Blocked = "0104600000000024215zyxwvutsrqpon\u001d93dcba";
+        const string BlockedWithSigns = "0104600000000031215ab+c&d%e=fgh\u001d93dcba";
         readonly string dataFile = Path.Combine(Path.GetTempPath(), "bralaza-marking-" + Guid.NewGuid().ToString("N") + ".json");
         public readonly string Prefix = "http://127.0.0.1:" + TestPorts.Free() + "/";
 
@@ -127,7 +128,11 @@ namespace BralaZa.Tests.KKMAgent
             {
                 login = "lm",
                 password = "secret",
-                codes = new JObject { [Blocked.Substring(0, 31)] = JObject.FromObject(new { isBlocked = true }) }
+                codes = new JObject
+                {
+                    [Blocked.Substring(0, 31)] = JObject.FromObject(new { isBlocked = true }),
+                    [BlockedWithSigns.Substring(0, 31)] = JObject.FromObject(new { isBlocked = true })
+                }
             }));
             using (var module = new LocalModuleServer(Prefix, dataFile))
             using (var agent = AgentHost.Start(configure: ini =>
@@ -144,10 +149,14 @@ namespace BralaZa.Tests.KKMAgent
                 Assert.Equal("hs-token", module.Token);
                 Assert.StartsWith("UUID=", (string)answer["operationInfo"]);
 
-                answer = JObject.Parse(agent.Post("/hardware/checkMarkingCodeViaLM", JsonConvert.SerializeObject(new { MarkingCode = Blocked })));
-                Assert.False((bool)answer["success"]);
-                Assert.Contains("по решению гос. органов", (string)answer["errorMessage"]);
+                foreach (var blocked in new[] { Blocked, BlockedWithSigns })
+                {
+                    answer = JObject.Parse(agent.Post("/hardware/checkMarkingCodeViaLM", JsonConvert.SerializeObject(new { MarkingCode = blocked })));
+                    Assert.False((bool)answer["success"], blocked);
+                    Assert.Contains("по решению гос. органов", (string)answer["errorMessage"]);
+                }
             }
         }
+
     }
 }

@@ -554,7 +554,7 @@ namespace BralaZa.LandeNor.Utils
             StringBuilder sb = new StringBuilder();
             sb.Append(url);
 
-            // Query values are appended without URL encoding.
+            // Query values are URL-encoded, so a code's '+', '&' or '%' reaches the module as it is.
             if (query != null)
             {
                 sb.Append("?");
@@ -566,14 +566,14 @@ namespace BralaZa.LandeNor.Utils
                     if (first)
                     {
                         sb.Append(
-                            $"{item.Key}={item.Value}"
+                            $"{item.Key}={Uri.EscapeDataString(item.Value)}"
                         );
                         first = false;
                     }
                     else
                     {
                         sb.Append(
-                            $"&{item.Key}={item.Value}"
+                            $"&{item.Key}={Uri.EscapeDataString(item.Value)}"
                         );
                     }
                 }
