@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BralaZa.LandeNor.Piot;
+using BralaZa.LandeNor.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Servers;
@@ -158,5 +159,12 @@ namespace BralaZa.Tests.KKMAgent
             }
         }
 
+        [Fact]
+        public void OnlineCheckRequestCarriesTheScannedCodeWithOneSeparator()
+        {
+            // CheckMarkingCode writes the corrected code between quotes into its request JSON.
+            foreach (var code in new[] { "0104600000000017215ab\"cdefghijk", Code, Code + "\"" })
+                Assert.Equal(code, JArray.Parse("[\"" + HonestSignHelper.CheckAndCorrectMarkingCode(code) + "\"]")[0].ToString());
+        }
     }
 }

@@ -771,17 +771,18 @@ namespace BralaZa.LandeNor.Utils
                     string leftPart = resultCode.Substring(0, separatorStartPosition);
                     string rightPart = resultCode.Substring(separatorStartPosition);
                     resultCode = leftPart + @"\u001d" + rightPart;
-                    resultCode = resultCode.Replace("\"", @"\u0022");
                 }
+                resultCode = resultCode.Replace("\"", @"\u0022");
             }
             else
             {
-                // In long codes only the first 31 characters have their quotes escaped; quotes
-                // after that are left as they are.
+                // Quotes are escaped in both parts; a separator is added only when the code has
+                // none, as text or as the control character.
                 string leftPart = resultCode.Substring(0, 31);
                 string rightPart = resultCode.Substring(31);
                 leftPart = leftPart.Replace("\"", @"\u0022");
-                if (!code.Contains(@"\u001d"))
+                rightPart = rightPart.Replace("\"", @"\u0022");
+                if (!code.Contains(@"\u001d") && code.IndexOf((char)29) < 0)
                 {
                     resultCode = leftPart + @"\u001d" + rightPart;
                 }
