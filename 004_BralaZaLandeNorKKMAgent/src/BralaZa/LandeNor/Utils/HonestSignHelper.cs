@@ -57,16 +57,23 @@ namespace BralaZa.LandeNor.Utils
                     {
                         foreach (JToken item in cdnHostsList)
                         {
-                            // One host with a failing request or an unparsable reply throws, and
-                            // the catch below turns that into a failure of the whole list rather
-                            // than skipping that host.
-                            JObject healthCheckResponse = JObject.Parse(GetResponse(token, item["host"].ToString() + "/api/v4/true-api" + CHECK_CDN_HEALTH));
+                            // A host whose request fails or whose reply is not JSON is skipped.
+                            JObject healthCheckResponse;
+                            try
+                            {
+                                healthCheckResponse = JObject.Parse(GetResponse(token, item["host"].ToString() + "/api/v4/true-api" + CHECK_CDN_HEALTH));
+                            }
+                            catch (Exception)
+                            {
+                                continue;
+                            }
                             if (healthCheckResponse["description"] != null && healthCheckResponse["description"].ToString() == "ok" && healthCheckResponse["avgTimeMs"] != null)
                             {
-                                // If TryParse fails it sets time to 0, not MaxValue, so such a
-                                // host stays in the list with 0 ms and sorts first.
+                                // A time that is not an integer counts as MaxValue, so such a
+                                // host is left out.
                                 long time = long.MaxValue;
-                                long.TryParse(healthCheckResponse["avgTimeMs"].ToString(), out time);
+                                if (!long.TryParse(healthCheckResponse["avgTimeMs"].ToString(), out time))
+                                    time = long.MaxValue;
                                 if (time != long.MaxValue)
                                 {
                                     cdnList.Add(item["host"].ToString().ToString(), time);
@@ -105,9 +112,7 @@ namespace BralaZa.LandeNor.Utils
 
             try
             {
-                // CHECK_CODE_COMMAND starts with a slash, so the URL gets a double slash after
-                // true-api.
-                response = GetResponse(token, cdnAddress + "/api/v4/true-api/" + CHECK_CODE_COMMAND, null, requestJson, true);
+                response = GetResponse(token, cdnAddress + "/api/v4/true-api" + CHECK_CODE_COMMAND, null, requestJson, true);
             }
             catch (Exception ex)
             {
@@ -130,7 +135,8 @@ namespace BralaZa.LandeNor.Utils
                     result.ErrorDescription = "Ошибка проверки кода маркировки! Некорректный ответ от сервера!";
                 }
             }
-            else
+            // A request that threw keeps the error text of its catch.
+            else if (!result.IsServerError)
             {
                 result.IsServerError = true;
                 result.Status = false;
@@ -662,6 +668,9 @@ namespace BralaZa.LandeNor.Utils
                         httpContent
                     );
             }
+            // The client and its content are released with the response.
+            using (httpClient)
+            using (httpContent)
             using (
                 HttpResponseMessage response =
                     result.GetAwaiter()
