@@ -334,7 +334,11 @@ namespace BralaZa.LandeNor.KKMAgent
             }
 
             // На этот момент цена могла уже измениться, если ПиОТ предложил suggestedPrice
-            var salePrice = decimal.Parse(priceTextBox.Text);
+            if (!decimal.TryParse(priceTextBox.Text, out var salePrice))
+            {
+                MessageBox.Show("Введите цену товара.");
+                return;
+            }
 
             // 13 is used only when there is no ini file. With an ini file, TryParse writes 0 into
             // taxNum if the key is missing or not an integer.
@@ -472,13 +476,16 @@ namespace BralaZa.LandeNor.KKMAgent
                 card = 0;
 
             // Cash follows the full total while card reads zero and cash reads zero, is unparsable
-            // or still holds the form's own prefill (the previous total). A sum the cashier typed,
-            // or a card part, is left unchanged by new positions.
+            // or still holds the form's own prefill (the previous total). Otherwise the card part
+            // stays (capped at the new total) and cash takes the rest, so the payments keep
+            // matching the total.
             if (card == 0 && (cash == 0 || cash == previousTotal))
             {
                 cashPaymentTextBox.Text = total.ToString("0.00");
                 cardPaymentTextBox.Text = "0.00";
             }
+            else
+                CardPaymentTextBox_TextChanged(null, null);
         }
 
         private decimal ParseDecimalSafe(string value)
@@ -491,21 +498,36 @@ namespace BralaZa.LandeNor.KKMAgent
         private PiotCheckResponseDto CheckMarkingViaAgent(string markingCode, decimal salePrice)
         {
             string url = null;
-            using (var http = new HttpClient())
+            try
             {
-                string serverPort = _iniFile.ReadINI("Default", "ServerPort");
-                // The check goes to a local agent on the configured port. The body carries the
-                // normalized code and the line sum.
-                url = "http://127.0.0.1:" + serverPort + "/hardware/checkMarkingCodeViaTspiot";
-                var content = new StringContent(
-                    JsonConvert.SerializeObject(new { markingCode = markingCode, salePrice = salePrice }),
-                    Encoding.UTF8,
-                    "application/json");
+                using (var http = new HttpClient())
+                {
+                    string serverPort = _iniFile.ReadINI("Default", "ServerPort");
+                    // The check goes to a local agent on the configured port. The body carries the
+                    // normalized code and the line sum.
+                    url = "http://127.0.0.1:" + serverPort + "/hardware/checkMarkingCodeViaTspiot";
+                    var content = new StringContent(
+                        JsonConvert.SerializeObject(new { markingCode = markingCode, salePrice = salePrice }),
+                        Encoding.UTF8,
+                        "application/json");
 
-                var responseText = http.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result;
-                // The agent's JSON is read into PiotCheckResponseDto. The success, grayZone,
-                // suggestedPrice and userMessage fields drive the logic above.
-                return JsonConvert.DeserializeObject<PiotCheckResponseDto>(responseText);
+                    var responseText = http.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result;
+                    // The agent's JSON is read into PiotCheckResponseDto. The success, grayZone,
+                    // suggestedPrice and userMessage fields drive the logic above; an empty reply
+                    // counts as a failed check.
+                    return JsonConvert.DeserializeObject<PiotCheckResponseDto>(responseText)
+                           ?? new PiotCheckResponseDto { userMessage = "Агент не вернул результат проверки кода маркировки." };
+                }
+            }
+            catch (Exception ex)
+            {
+                // No agent on the port, a reply that is not the agent's JSON or no ini file: the
+                // check fails and the code is not added.
+                return new PiotCheckResponseDto
+                {
+                    success = false,
+                    userMessage = "Ошибка проверки кода маркировки через агент: " + (ex.InnerException ?? ex).Message
+                };
             }
         }
 
@@ -535,7 +557,8 @@ namespace BralaZa.LandeNor.KKMAgent
         /// <summary>
         /// Card is capped at the total and cash takes the rest. With a total of 1000.00, card 300
         /// gives cash 700.00, and card 1500 becomes card 1000.00 with cash 0.00. Unparsable text
-        /// counts as 0.
+        /// counts as 0. The box being typed in is rewritten only when its sum is capped, so the
+        /// caret stays where the cashier types.
         /// </summary>
         private void CardPaymentTextBox_TextChanged(object sender, EventArgs e)
         {
@@ -548,11 +571,13 @@ namespace BralaZa.LandeNor.KKMAgent
                 var card = ParseDecimalSafe(cardPaymentTextBox.Text);
 
                 if (card > total)
+                {
                     card = total;
+                    cardPaymentTextBox.Text = card.ToString("0.00");
+                }
 
                 var cash = total - card;
 
-                cardPaymentTextBox.Text = card.ToString("0.00");
                 cashPaymentTextBox.Text = cash.ToString("0.00");
             }
             finally
@@ -575,11 +600,13 @@ namespace BralaZa.LandeNor.KKMAgent
                 var cash = ParseDecimalSafe(cashPaymentTextBox.Text);
 
                 if (cash > total)
+                {
                     cash = total;
+                    cashPaymentTextBox.Text = cash.ToString("0.00");
+                }
 
                 var card = total - cash;
 
-                cashPaymentTextBox.Text = cash.ToString("0.00");
                 cardPaymentTextBox.Text = card.ToString("0.00");
             }
             finally
