@@ -129,12 +129,11 @@ namespace BralaZa.LandeNor.KKMAgent
             decimal price = 0m;
             decimal.TryParse(priceTextBox.Text, out price);
 
-            // Used when there is no ini file; if the key is present but unparsable, TryParse
-            // leaves 0 instead.
+            // Used when there is no ini file, or its key is missing or unparsable.
             int taxmode = 13;
-            if (this.IniFile != null)
+            if (this.IniFile != null && !int.TryParse(this.IniFile.ReadINI("Default", "TaxNumber"), out taxmode))
             {
-                int.TryParse(this.IniFile.ReadINI("Default", "TaxNumber"), out taxmode);
+                taxmode = 13;
             }
             BuyReturn.TaxNumber = taxmode;
 

@@ -340,11 +340,10 @@ namespace BralaZa.LandeNor.KKMAgent
                 return;
             }
 
-            // 13 is used only when there is no ini file. With an ini file, TryParse writes 0 into
-            // taxNum if the key is missing or not an integer.
+            // 13 is used when there is no ini file, or its key is missing or not an integer.
             int taxNum = 13;
-            if(_iniFile != null)
-                int.TryParse(_iniFile.ReadINI("Default", "TaxNumber"), out taxNum);
+            if(_iniFile != null && !int.TryParse(_iniFile.ReadINI("Default", "TaxNumber"), out taxNum))
+                taxNum = 13;
             
             
 
