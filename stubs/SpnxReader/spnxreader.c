@@ -4,6 +4,7 @@
  * the reader sends them ('0'/'1': even parity, facility byte, 16-bit card number, odd parity).
  * A frame whose parity is wrong is dropped, as the reader does. A receive hands back the three
  * data bytes: facility, number high, number low. */
+#include <errno.h>
 #include <fcntl.h>
 #include <poll.h>
 #include <stdbool.h>
@@ -92,9 +93,12 @@ int SpnxReaderReceiveW26T(SPNXREADER_HANDLE *h, unsigned char *sbuf, int size, i
         if (timeout >= 0 && left <= 0) return 0;
         struct pollfd p = { h->fd, POLLIN, 0 };
         int r = poll(&p, 1, (int)left);
+        /* A signal (Mono's garbage collector sends them) breaks the wait; it is no wire error. */
+        if (r < 0 && errno == EINTR) continue;
         if (r < 0) return -1;
         if (r == 0) return 0;
         ssize_t got = read(h->fd, h->buf + h->len, sizeof h->buf - h->len);
+        if (got < 0 && errno == EINTR) continue;
         if (got < 0) return -1;
         if (got == 0) {
             /* The end of a plain file: wait for more lines to be appended. */
