@@ -428,14 +428,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
 
             ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            try
-            {
-                await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
-            }
-            catch (Exception e)
-            {
-                ACSAgentLog.Logger.Error(e, "Ошибка отправки команды контроллеру Perco-C01!");
-            }
+            await Send(socket, articleT);
         }
 
         public override void OpenTurnstile(ACSControllerData controller, Common.Direction direction, int passDuration, HttpListenerContext listenerContext = null, int actuatorNumber = 0)
@@ -470,9 +463,18 @@ namespace BralaZa.ACSAgent.ACSProviders
             byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
 
             ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
+            await Send(socket, articleT);
+        }
+
+        /// <summary>
+        /// Sends one command; a failed send (the socket closed, another send still running) is
+        /// logged here, as no caller of the async void senders can catch it.
+        /// </summary>
+        private async Task Send(WebSocket socket, ArraySegment<byte> command)
+        {
             try
             {
-                await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+                await socket.SendAsync(command, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
             }
             catch (Exception e)
             {
@@ -488,14 +490,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
 
             ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            try
-            {
-                await socket.SendAsync(articleT, WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
-            }
-            catch (Exception e)
-            {
-                ACSAgentLog.Logger.Error(e, "Ошибка отправки команды контроллеру Perco-C01!");
-            }
+            await Send(socket, articleT);
         }
 
     }
