@@ -47,7 +47,7 @@ namespace BralaZa.ACSAgent
             controllersState.Items.Clear();
             foreach (var controller in SettingsData.Instant.PercoControllersData)
             {
-                var isConnected = provider != null && provider.GetConnectionconnectionState(controller);
+                var isConnected = provider != null && provider.GetConnectionState(controller);
                 controllersState.Items.Add(new ListViewItem(new[] {
                     controller.Name,
                     controller.IPAdress,

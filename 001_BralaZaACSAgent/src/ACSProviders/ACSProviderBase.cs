@@ -45,7 +45,7 @@ namespace BralaZa.ACSAgent.ACSProviders
         }
 
         public abstract void OpenTurnstile(ACSControllerData controller, Direction direction, int passDuration, HttpListenerContext listenerContext = null, int actuatorNumber = 0);
-        public abstract bool GetConnectionconnectionState(ACSControllerData controller);
+        public abstract bool GetConnectionState(ACSControllerData controller);
         public abstract void ReturnCheckResult(string resultDescription, HttpListenerContext listenerContext = null);
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             StartServer(PrefixIP);
         }
 
-        public override bool GetConnectionconnectionState(ACSControllerData controller)
+        public override bool GetConnectionState(ACSControllerData controller)
         {
             var percoController = controller as PercoC01ControllerData;
             return percoController != null && controlersDictonary.Values.Any(x => x.IPAdress == percoController.IPAdress);

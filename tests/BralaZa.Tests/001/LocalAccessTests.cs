@@ -128,7 +128,7 @@ namespace BralaZa.Tests.ACSAgent
 
                 // md5("abc" + "secret")
                 Assert.Equal("{\"set\":\"auth\",\"auth\":{\"hash\":\"33e7cb694fb6fb2f848af6774d9ff138\"}}", Assert.Single(agent.Socket.Sent));
-                Assert.True(agent.Provider.GetConnectionconnectionState(agent.Controller));
+                Assert.True(agent.Provider.GetConnectionState(agent.Controller));
             }
         }
     }
