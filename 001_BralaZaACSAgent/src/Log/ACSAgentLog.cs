@@ -148,14 +148,14 @@ namespace BralaZa.ACSAgent.Log
             }
 
             // A target logs from its chosen level up to Fatal; Off on both ends disables the rule.
-            var minLevelFileLog = nlogLevelFileLog == LogLevel.Off ? LogLevel.Off : LogLevel.Fatal;
-            var minLevelWindowLog = nlogLevelWindowLog == LogLevel.Off ? LogLevel.Off : LogLevel.Fatal;
+            var maxLevelFileLog = nlogLevelFileLog == LogLevel.Off ? LogLevel.Off : LogLevel.Fatal;
+            var maxLevelWindowLog = nlogLevelWindowLog == LogLevel.Off ? LogLevel.Off : LogLevel.Fatal;
 
             if (nlogRichTextBoxTarget != null)
             {
-                config.AddRule(nlogLevelWindowLog, minLevelWindowLog, nlogRichTextBoxTarget); //compact
+                config.AddRule(nlogLevelWindowLog, maxLevelWindowLog, nlogRichTextBoxTarget); //compact
             }
-            config.AddRule(nlogLevelFileLog, minLevelFileLog, fileNlogTarget); //compact
+            config.AddRule(nlogLevelFileLog, maxLevelFileLog, fileNlogTarget); //compact
 
             // Assigning the configuration replaces every previous target and rule, including the
             // window target when attachToWindow is false.
