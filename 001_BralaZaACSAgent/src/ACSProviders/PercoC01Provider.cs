@@ -425,10 +425,10 @@ namespace BralaZa.ACSAgent.ACSProviders
             pass = SecurityHelper.GetMd5Hash(pass);
             command = "{\"set\":\"auth\",\"auth\":{\"hash\":\"" + pass + "\"}}";
 
-            byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
+            byte[] commandBytes = Encoding.UTF8.GetBytes(command);
 
-            ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            await Send(socket, articleT);
+            ArraySegment<byte> commandSegment = new ArraySegment<byte>(commandBytes, 0, commandBytes.Length);
+            await Send(socket, commandSegment);
         }
 
         public override void OpenTurnstile(ACSControllerData controller, Common.Direction direction, int passDuration, HttpListenerContext listenerContext = null, int actuatorNumber = 0)
@@ -460,10 +460,10 @@ namespace BralaZa.ACSAgent.ACSProviders
                 command = "{\"control\":\"exdev\",\"exdev\":{\"number\":" + actuatorNumber + ",\"direction\":1,\"action\":\"open\",\"open_type\":\"open once\",\"open_time\":" + passDuration + "}}";
             }
 
-            byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
+            byte[] commandBytes = Encoding.UTF8.GetBytes(command);
 
-            ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            await Send(socket, articleT);
+            ArraySegment<byte> commandSegment = new ArraySegment<byte>(commandBytes, 0, commandBytes.Length);
+            await Send(socket, commandSegment);
         }
 
         /// <summary>
@@ -487,10 +487,10 @@ namespace BralaZa.ACSAgent.ACSProviders
             string command = string.Empty;
             command = "{\"control\":\"access\",\"access\":{\"number\":0,\"direction\":0}}";
 
-            byte[] receiveBuffer = Encoding.UTF8.GetBytes(command);
+            byte[] commandBytes = Encoding.UTF8.GetBytes(command);
 
-            ArraySegment<byte> articleT = new ArraySegment<byte>(receiveBuffer, 0, receiveBuffer.Length);
-            await Send(socket, articleT);
+            ArraySegment<byte> commandSegment = new ArraySegment<byte>(commandBytes, 0, commandBytes.Length);
+            await Send(socket, commandSegment);
         }
 
     }
