@@ -273,12 +273,12 @@ namespace BralaZa.ACSAgent.ACSProviders
                 // This collects the message of the exception and of each inner exception. For
                 // example, outer "A" with inner "B" gives "A", then a new line, then " - B".
                 var exceptionHierarhyList = new List<string>();
-                var ex1 = ex;
+                var currentException = ex;
                 do
                 {
-                    exceptionHierarhyList.Add(ex1.Message);
-                    ex1 = ex1.InnerException;
-                } while (ex1 != null);
+                    exceptionHierarhyList.Add(currentException.Message);
+                    currentException = currentException.InnerException;
+                } while (currentException != null);
 
                 var error = string.Join(Environment.NewLine + " - ", exceptionHierarhyList);
                 ACSAgentLog.Logger.Error("Ошибка при проверке возможности доступа внешней системой! Ошибка: {0}", error);

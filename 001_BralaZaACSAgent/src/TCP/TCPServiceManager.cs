@@ -180,9 +180,9 @@ namespace BralaZa.ACSAgent.TCP
                 //in case received bytes are smaller than purposed bytes length
                 if (bytesLength < bytes.Length)
                 {
-                    byte[] new_bytes = bytes;
+                    byte[] fullBuffer = bytes;
                     bytes = new byte[bytesLength];
-                    Array.ConstrainedCopy(new_bytes, 0, bytes, 0, bytesLength);
+                    Array.ConstrainedCopy(fullBuffer, 0, bytes, 0, bytesLength);
                 }
                 return bytes;
             }
