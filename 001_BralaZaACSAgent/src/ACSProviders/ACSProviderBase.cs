@@ -248,7 +248,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                     // and only by this exact deny text from the server. The gate opens, but the
                     // result stays false, so in mixed mode there is no fallback to the local
                     // database and the visit is not marked again.
-                    if ((int)evnt.Direction == (int)Direction.Enter && 
+                    if (evnt.Direction == Direction.Enter && 
                         SettingsData.Instant.IsAllowRepass && 
                         responseData.DenyReason.Contains("Существует открытое посещение по данной карте в данном месте проведения!"))
                     {
@@ -557,7 +557,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                 ACSAgentLog.Logger.Info($"Доступ по ключу {evnt.Barcode} для контроллера {evnt.Controller?.Name} разрешен! Данный ключ существует в локальной базе данных!");
                 evnt.PersonName = personName;
                 // A Direction value of 0 is treated as entry for the description text.
-                evnt.Description = evnt.Direction == 0 ? "Вход разрешен" : "Выход разрешен";
+                evnt.Description = evnt.Direction == Direction.Enter ? "Вход разрешен" : "Выход разрешен";
                 // The listener context is not passed on, so the caller of an HTTP request receives
                 // no check result from this path.
                 OpenTurnstile(evnt.Controller, evnt.Direction, SettingsData.Instant.PassDuration, null, evnt.ActuatorNumber);
@@ -566,7 +566,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             else
             {
                 ACSAgentLog.Logger.Warn($"Запрет доступа по ключу {evnt.Barcode} для контроллера {evnt.Controller?.Name}! Данный ключ отсутствует в локальной базе данных, был использован или срок его действия истек!");
-                evnt.Description = evnt.Direction == 0 ? "Вход запрещен" : "Выход запрещен";
+                evnt.Description = evnt.Direction == Direction.Enter ? "Вход запрещен" : "Выход запрещен";
                 return false;
             }
         }
