@@ -131,11 +131,11 @@ namespace BralaZa.ACSAgent.ACSProviders
                         break;
 
                     case CheckAccessMode.ExternalApi:
-                        var result = ProcessRequestMarkVisitByExternalApi(evnt);
+                        ProcessRequestMarkVisitByExternalApi(evnt);
                         break;
 
                     case CheckAccessMode.MixMode:
-                        var result2 = ProcessRequestMarkVisitByExternalApi(evnt);
+                        ProcessRequestMarkVisitByExternalApi(evnt);
                         break;
                 }
             }
@@ -494,16 +494,13 @@ namespace BralaZa.ACSAgent.ACSProviders
             result = responseJson["data"]["items"][0].Value<bool>("checkResult");
             responseData.CheckResult = result;
 
-            var denyReason = responseJson["data"]["items"][0].Value<string>("denyReason");
-            responseData.DenyReason = denyReason;
+            responseData.DenyReason = responseJson["data"]["items"][0].Value<string>("denyReason");
 
             // Value<int> throws on a null or non-numeric "saledService" or "place". So a
             // well-formed denial without these fields still ends up in the caller's error branch.
-            var saledServiceId = responseJson["data"]["items"][0].Value<int>("saledService");
-            responseData.SaledServiceId = saledServiceId;
+            responseData.SaledServiceId = responseJson["data"]["items"][0].Value<int>("saledService");
 
-            var placeId = responseJson["data"]["items"][0].Value<int>("place");
-            responseData.PlaceId = placeId;
+            responseData.PlaceId = responseJson["data"]["items"][0].Value<int>("place");
 
             return result;
         }
@@ -539,9 +536,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                 return result;
             }
 
-            result = ProcessRequestAccessByLocalDB(ref evnt);
-
-            return result;
+            return ProcessRequestAccessByLocalDB(ref evnt);
         }
 
         /// <summary>

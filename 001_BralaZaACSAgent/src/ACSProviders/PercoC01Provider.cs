@@ -398,7 +398,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             }
 
             SKDEvent.Type = EventType.Pass;
-            SKDEvent.Barcode = barcode?.ToString();
+            SKDEvent.Barcode = barcode;
             SKDEvent.Controller = controller;
             SKDEvent.ActuatorNumber = actuatorNumber;
 

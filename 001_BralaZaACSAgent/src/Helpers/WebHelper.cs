@@ -43,8 +43,7 @@ namespace BralaZa.ACSAgent.Helpers
                 var readTask = task.Result.Content.ReadAsStringAsync();
                 readTask.Wait(30000);
 
-                var responseStr = readTask.Result.Trim();
-                return responseStr;
+                return readTask.Result.Trim();
             }
         }
     }
