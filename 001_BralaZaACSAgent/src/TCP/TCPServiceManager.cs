@@ -54,11 +54,10 @@ namespace BralaZa.ACSAgent.TCP
             var stream = connection.Socket.GetStream();
             int count = 0;
             var bytes = new byte[1];
-            int read = 0;
             StringBuilder sb = new StringBuilder();
             do
             {
-                count = stream.Read(bytes, read, 1);
+                count = stream.Read(bytes, 0, 1);
 
                 sb.Append(connection.Encoding.GetString(bytes, 0, count));
             }
