@@ -45,7 +45,7 @@ namespace BralaZa.ACSAgent.ACSProviders
         }
 
         public abstract void OpenTurnstile(ACSControllerData controller, Direction direction, int passDuration, HttpListenerContext listenerContext = null, int actuatorNumber = 0);
-        public abstract bool GetConnectionconnectionState(ACSControllerData controller);
+        public abstract bool GetConnectionState(ACSControllerData controller);
         public abstract void ReturnCheckResult(string resultDescription, HttpListenerContext listenerContext = null);
 
         /// <summary>
@@ -131,11 +131,11 @@ namespace BralaZa.ACSAgent.ACSProviders
                         break;
 
                     case CheckAccessMode.ExternalApi:
-                        var result = ProcessRequestMarkVisitByExternalApi(evnt);
+                        ProcessRequestMarkVisitByExternalApi(evnt);
                         break;
 
                     case CheckAccessMode.MixMode:
-                        var result2 = ProcessRequestMarkVisitByExternalApi(evnt);
+                        ProcessRequestMarkVisitByExternalApi(evnt);
                         break;
                 }
             }
@@ -248,7 +248,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                     // and only by this exact deny text from the server. The gate opens, but the
                     // result stays false, so in mixed mode there is no fallback to the local
                     // database and the visit is not marked again.
-                    if ((int)evnt.Direction == (int)Direction.Enter && 
+                    if (evnt.Direction == Direction.Enter && 
                         SettingsData.Instant.IsAllowRepass && 
                         responseData.DenyReason.Contains("Существует открытое посещение по данной карте в данном месте проведения!"))
                     {
@@ -273,12 +273,12 @@ namespace BralaZa.ACSAgent.ACSProviders
                 // This collects the message of the exception and of each inner exception. For
                 // example, outer "A" with inner "B" gives "A", then a new line, then " - B".
                 var exceptionHierarhyList = new List<string>();
-                var ex1 = ex;
+                var currentException = ex;
                 do
                 {
-                    exceptionHierarhyList.Add(ex1.Message);
-                    ex1 = ex1.InnerException;
-                } while (ex1 != null);
+                    exceptionHierarhyList.Add(currentException.Message);
+                    currentException = currentException.InnerException;
+                } while (currentException != null);
 
                 var error = string.Join(Environment.NewLine + " - ", exceptionHierarhyList);
                 ACSAgentLog.Logger.Error("Ошибка при проверке возможности доступа внешней системой! Ошибка: {0}", error);
@@ -494,16 +494,13 @@ namespace BralaZa.ACSAgent.ACSProviders
             result = responseJson["data"]["items"][0].Value<bool>("checkResult");
             responseData.CheckResult = result;
 
-            var denyReason = responseJson["data"]["items"][0].Value<string>("denyReason");
-            responseData.DenyReason = denyReason;
+            responseData.DenyReason = responseJson["data"]["items"][0].Value<string>("denyReason");
 
             // Value<int> throws on a null or non-numeric "saledService" or "place". So a
             // well-formed denial without these fields still ends up in the caller's error branch.
-            var saledServiceId = responseJson["data"]["items"][0].Value<int>("saledService");
-            responseData.SaledServiceId = saledServiceId;
+            responseData.SaledServiceId = responseJson["data"]["items"][0].Value<int>("saledService");
 
-            var placeId = responseJson["data"]["items"][0].Value<int>("place");
-            responseData.PlaceId = placeId;
+            responseData.PlaceId = responseJson["data"]["items"][0].Value<int>("place");
 
             return result;
         }
@@ -539,9 +536,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                 return result;
             }
 
-            result = ProcessRequestAccessByLocalDB(ref evnt);
-
-            return result;
+            return ProcessRequestAccessByLocalDB(ref evnt);
         }
 
         /// <summary>
@@ -557,7 +552,7 @@ namespace BralaZa.ACSAgent.ACSProviders
                 ACSAgentLog.Logger.Info($"Доступ по ключу {evnt.Barcode} для контроллера {evnt.Controller?.Name} разрешен! Данный ключ существует в локальной базе данных!");
                 evnt.PersonName = personName;
                 // A Direction value of 0 is treated as entry for the description text.
-                evnt.Description = evnt.Direction == 0 ? "Вход разрешен" : "Выход разрешен";
+                evnt.Description = evnt.Direction == Direction.Enter ? "Вход разрешен" : "Выход разрешен";
                 // The listener context is not passed on, so the caller of an HTTP request receives
                 // no check result from this path.
                 OpenTurnstile(evnt.Controller, evnt.Direction, SettingsData.Instant.PassDuration, null, evnt.ActuatorNumber);
@@ -566,7 +561,7 @@ namespace BralaZa.ACSAgent.ACSProviders
             else
             {
                 ACSAgentLog.Logger.Warn($"Запрет доступа по ключу {evnt.Barcode} для контроллера {evnt.Controller?.Name}! Данный ключ отсутствует в локальной базе данных, был использован или срок его действия истек!");
-                evnt.Description = evnt.Direction == 0 ? "Вход запрещен" : "Выход запрещен";
+                evnt.Description = evnt.Direction == Direction.Enter ? "Вход запрещен" : "Выход запрещен";
                 return false;
             }
         }

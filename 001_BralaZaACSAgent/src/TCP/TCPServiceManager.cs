@@ -54,11 +54,10 @@ namespace BralaZa.ACSAgent.TCP
             var stream = connection.Socket.GetStream();
             int count = 0;
             var bytes = new byte[1];
-            int read = 0;
             StringBuilder sb = new StringBuilder();
             do
             {
-                count = stream.Read(bytes, read, 1);
+                count = stream.Read(bytes, 0, 1);
 
                 sb.Append(connection.Encoding.GetString(bytes, 0, count));
             }
@@ -180,9 +179,9 @@ namespace BralaZa.ACSAgent.TCP
                 //in case received bytes are smaller than purposed bytes length
                 if (bytesLength < bytes.Length)
                 {
-                    byte[] new_bytes = bytes;
+                    byte[] fullBuffer = bytes;
                     bytes = new byte[bytesLength];
-                    Array.ConstrainedCopy(new_bytes, 0, bytes, 0, bytesLength);
+                    Array.ConstrainedCopy(fullBuffer, 0, bytes, 0, bytesLength);
                 }
                 return bytes;
             }
