@@ -1,4 +1,4 @@
-using BralaZa.LandeNor.Hardware.Аcquiring;
+using BralaZa.LandeNor.Hardware.Acquiring;
 using BralaZa.LandeNor.Hardware.Common;
 using BralaZa.LandeNor.Hardware.FiscalPrinters;
 using BralaZa.LandeNor.KKMAgent.Data;

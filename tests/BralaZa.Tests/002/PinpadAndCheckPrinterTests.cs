@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using BralaZa.LandeNor.Hardware.CheckPrinters;
 using BralaZa.LandeNor.Hardware.Common;
-using BralaZa.LandeNor.Hardware.Аcquiring;
+using BralaZa.LandeNor.Hardware.Acquiring;
 using Xunit;
 
 namespace BralaZa.Tests.Hardware

@@ -1,12 +1,12 @@
 using System;
 
-namespace BralaZa.LandeNor.Hardware.Аcquiring
+namespace BralaZa.LandeNor.Hardware.Acquiring
 {
     /// <summary>
     /// Contract for bank card acquiring: each call either returns true with the receipt text or
     /// throws.
     /// </summary>
-    public abstract class АcquiringProviderManagerBase: IDisposable
+    public abstract class AcquiringProviderManagerBase: IDisposable
     {
         /// <summary>
         /// Вызов покупки по кредитной карте с п;пощью Server устройства.

@@ -1,12 +1,12 @@
 using System;
 
-namespace BralaZa.LandeNor.Hardware.Аcquiring
+namespace BralaZa.LandeNor.Hardware.Acquiring
 {
     /// <summary>
     /// Pinpad driver through the SBRFSRV COM server; a new server object is made for each
     /// operation.
     /// </summary>
-    public class SberbankAcquiringProviderManager: АcquiringProviderManagerBase
+    public class SberbankAcquiringProviderManager: AcquiringProviderManagerBase
     {
         /// <summary>
         /// Function codes passed to NFun: 4000 sale, 4002 refund, 6000 close day.
