@@ -17,25 +17,25 @@ namespace BralaZa.LandeNor.Hardware.Acquiring
 
         public override bool PayWithChipCard(decimal summ, out string check)
         {
-            var obj = new SBRFSRV.Server();
+            var server = new SBRFSRV.Server();
             
             check = string.Empty;
             // Amount is sent in kopecks: 150.25 becomes 15025.
-            obj.SParam("Amount", summ*100);
+            server.SParam("Amount", summ*100);
             HardwareLog.Logger.Info($"Пинпад Сбербанк {nameof(PayWithChipCard)}({summ}). Вызываем функцию оплаты");
-            var result = obj.NFun (NumberOfSaleFunction);
+            var result = server.NFun (NumberOfSaleFunction);
             // Only 0 means success; any other code is logged and thrown as an exception, so false
             // is never returned.
             if (result== 0)
             {
                 HardwareLog.Logger.Info($"Пинпад Сбербанк {nameof(PayWithChipCard)}({summ}). Продажа прошла успешно, получаем чек от банка");
                 // The bank receipt text must be read before Clear resets the server's parameters.
-                check = obj.GParamString("Cheque");
-                obj.Clear();
+                check = server.GParamString("Cheque");
+                server.Clear();
                 return true;
             }
-            obj.Clear();
-            obj = null;
+            server.Clear();
+            server = null;
             HardwareLog.Logger.Error($"Пинпад Сбербанк {nameof(PayWithChipCard)}({summ}). Продажа не удалась, функция оплаты вернула код {result}");
             throw new ArgumentException($"Пинпад Сбербанк {nameof(PayWithChipCard)}({summ}). Продажа не удалась, функция оплаты вернула код {result}");
         }
@@ -43,21 +43,21 @@ namespace BralaZa.LandeNor.Hardware.Acquiring
         public override bool BuyReturn(decimal summ, out string check)
         {
 
-            var obj = new SBRFSRV.Server();
+            var server = new SBRFSRV.Server();
 
             check = string.Empty;
-            obj.SParam("Amount", summ * 100);
+            server.SParam("Amount", summ * 100);
             HardwareLog.Logger.Info($"Пинпад Сбербанк {nameof(BuyReturn)}({summ}). Вызываем функцию возврата");
-            var result = obj.NFun(NumberOfCardRefund);
+            var result = server.NFun(NumberOfCardRefund);
             if (result == 0)
             {
                 HardwareLog.Logger.Info($"Пинпад Сбербанк {nameof(BuyReturn)}({summ}). Возврат прошел успешно, получаем чек от банка");
-                check = obj.GParamString("Cheque");
-                obj.Clear();
+                check = server.GParamString("Cheque");
+                server.Clear();
                 return true;
             }
-            obj.Clear();
-            obj = null;
+            server.Clear();
+            server = null;
             throw new ArgumentException(
                 $"Пинпад Сбербанк {nameof(BuyReturn)}({summ}). Возврат не удался, функция оплаты вернула код {result}");
         }
@@ -65,19 +65,19 @@ namespace BralaZa.LandeNor.Hardware.Acquiring
         public override bool CloseDay(out string check)
         {
             check = string.Empty;
-            var obj = new SBRFSRV.Server();
+            var server = new SBRFSRV.Server();
             HardwareLog.Logger.Info($"Пинпад Сбербанк {nameof(CloseDay)}(). Вызываем закрытие банковской смены");
             // No amount is set before closing the day.
-            var result =obj.NFun(NumberOfCloseDayFunction );
+            var result =server.NFun(NumberOfCloseDayFunction );
             if (result == 0)
             {
                 HardwareLog.Logger.Info($"Пинпад Сбербанк {nameof(CloseDay)}(). Закрытие прошло успешно, получаем чек от банка");
-                check = obj.GParamString("Cheque");
+                check = server.GParamString("Cheque");
                 HardwareLog.Logger.Info($"Пинпад Сбербанк {nameof(CloseDay)}(). Чек получен. {check}");
-                obj.Clear();
+                server.Clear();
                 return true;
             }
-            obj.Clear();
+            server.Clear();
             throw new ArgumentException($"Пинпад Сбербанк {nameof(CloseDay)}(). Закрытие не удалось, функция оплаты вернула код {result} ");
         }
 
