@@ -83,7 +83,7 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
             var thread = new Thread(new ParameterizedThreadStart(EventsWait));
             // The wait thread is not a background thread, so it can keep the process alive until
             // the wait fails.
-            thread.Start((object)(UInt32)evtHandle);
+            thread.Start(evtHandle);
 
             // The event is registered with the device after the thread is already waiting on it.
             CRF1996.SetModeSelectEvent(evtHandle, 0);
@@ -144,13 +144,13 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
                 if (EmMarineCode != string.Empty)
                 {
                     var cardNumber = 0;
-                    string nn = string.Empty;
-                    int ss = EmMarineCode.IndexOf("]");
+                    string numberText = string.Empty;
+                    int bracketIndex = EmMarineCode.IndexOf("]");
                     // Takes the text after "]" plus one further character, then reads two
                     // comma-separated parts, facility and number.
-                    nn = EmMarineCode.Substring(ss + 2);
-                    nn = nn.Trim();
-                    string[] numbers = nn.Split(new char[] { ',' });
+                    numberText = EmMarineCode.Substring(bracketIndex + 2);
+                    numberText = numberText.Trim();
+                    string[] numbers = numberText.Split(new char[] { ',' });
                     string firstPart = numbers[0];
                     string secondPart = numbers[1];
                     cardNumber = ConvertCardNumber(firstPart, secondPart);
@@ -165,8 +165,8 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
 
                 }
 
-                string GetLimitBoxes = "";
-                cardData.GetLimitBoxes(ref GetLimitBoxes);
+                string LimitBoxes = "";
+                cardData.GetLimitBoxes(ref LimitBoxes);
             }
         }
 

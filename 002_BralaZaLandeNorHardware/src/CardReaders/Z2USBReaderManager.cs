@@ -25,8 +25,8 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
                     string str = string.Empty;
                     if (s.Contains("Mifare"))
                     {
-                        int num = s.IndexOf("[");
-                        str = s.Substring(num + 1);
+                        int bracketIndex = s.IndexOf("[");
+                        str = s.Substring(bracketIndex + 1);
                         str = str.Split(']')[0];
 
                         // Only the first six hex digits inside the brackets are used.
@@ -41,10 +41,10 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
                     }
                     else
                     {
-                        int num = s.IndexOf("]");
+                        int bracketIndex = s.IndexOf("]");
                         // Skips the closing bracket and the one character after it before the
                         // comma-separated parts.
-                        str = s.Substring(num + 2);
+                        str = s.Substring(bracketIndex + 2);
                         str = str.Trim();
                         var splittedCardNumber = str.Split(',');
 
