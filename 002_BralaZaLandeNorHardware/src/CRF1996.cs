@@ -145,7 +145,7 @@ namespace BralaZa.LandeNor.Hardware
                 int i;
                 str = "";
                 // Bit 0x01 (FCI_TEMIC) gates the Temic code; without it the output stays empty.
-                if ((Flags & 0x01) > 0)
+                if ((Flags & FCI_TEMIC) > 0)
                 {
                     // Prints all 8 bytes as lowercase hex with a trailing space each, e.g. bytes
                     // 01 A0 ... give "01 a0 ...".
@@ -158,7 +158,7 @@ namespace BralaZa.LandeNor.Hardware
             {
                 int Id, Code;
                 str = "";
-                if ((Flags & 0x02) > 0)
+                if ((Flags & FCI_EM_MARINE) > 0)
                 {
                     // Bytes 3 and 4 form a little-endian 16-bit reader number: [3]=0x34, [4]=0x12
                     // gives 0x1234.
@@ -174,13 +174,13 @@ namespace BralaZa.LandeNor.Hardware
             public void GetLimitBoxes(ref String str)
             {
                 str = "";
-                if ((Flags & 0x04) > 0)
+                if ((Flags & FCI_LIMIT_LOCKS) > 0)
                     str = LimitLocks.ToString();
             }
             public void GetCountBorrow(ref String str)
             {
                 str = "";
-                if ((Flags & 0x08) > 0)
+                if ((Flags & FCI_LOCK_INFO) > 0)
                     str = CountBorrow.ToString();
             }
             public void GetNumLastLocks(ref String str)
@@ -188,13 +188,13 @@ namespace BralaZa.LandeNor.Hardware
                 str = "";
                 // Uses the same 0x08 flag as CountBorrow and BatteryCondition; all three arrive
                 // together.
-                if ((Flags & 0x08) > 0)
+                if ((Flags & FCI_LOCK_INFO) > 0)
                     str = NumLastLocks.ToString();
             }
             public void GetBatteryCondition(ref String str)
             {
                 str = "";
-                if ((Flags & 0x08) > 0)
+                if ((Flags & FCI_LOCK_INFO) > 0)
                 {
                     // Zero maps to "false" and any non-zero value to "true".
                     if (BatteryCondition == 0)
@@ -289,7 +289,7 @@ namespace BralaZa.LandeNor.Hardware
         // Card data flags (SCardInfo.Flags)
         public const uint FCI_TEMIC = 0x01;
         /// <summary>
-        /// These flag values are the same masks the getters in SCardInfo test as literals.
+        /// These are the masks the getters in SCardInfo test.
         /// </summary>
         public const uint FCI_EM_MARINE = 0x02;
         public const uint FCI_LIMIT_LOCKS = 0x04;

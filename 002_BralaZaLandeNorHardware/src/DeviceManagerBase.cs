@@ -64,10 +64,10 @@ namespace BralaZa.LandeNor.Hardware
                 HardwareLog.Logger.Info("Device manager. Opening the port");
                 try
                 {
-                    // -1 is SerialPort.InfiniteTimeout, so ReadLine in ProcessData blocks until a
+                    // With SerialPort.InfiniteTimeout, ReadLine in ProcessData blocks until a
                     // newline arrives.
-                    _ComPort.ReadTimeout = -1;
-                    _ComPort.WriteTimeout = -1;
+                    _ComPort.ReadTimeout = SerialPort.InfiniteTimeout;
+                    _ComPort.WriteTimeout = SerialPort.InfiniteTimeout;
                     _ComPort.Open();
 
                     HardwareLog.Logger.Info("Device manager. Port open");

@@ -1159,7 +1159,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             fptr.setParam(Constants.LIBFPTR_PARAM_PRICE, (double)buyReturn.Price);
             fptr.setParam(Constants.LIBFPTR_PARAM_QUANTITY, buyReturn.Qty);
             //Заглушка 
-            fptr.setParam(Constants.LIBFPTR_PARAM_MEASUREMENT_UNIT, GetCountUnitId(1));
+            fptr.setParam(Constants.LIBFPTR_PARAM_MEASUREMENT_UNIT, GetCountUnitId(SHT_ID));
             fptr.setParam(Constants.LIBFPTR_PARAM_TAX_TYPE, buyReturn.TaxNumber);
             fptr.setParam(Constants.LIBFPTR_PARAM_DEPARTMENT, buyReturn.Departament);
 

@@ -413,14 +413,14 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 _FDrv.LoadBlockData();
                 _FDrv.BarcodeType = 3; // 2D-штрихкод;
                 _FDrv.BarcodeStartBlockNumber = 0;
-                _FDrv.BarcodeAlignment = (TBarcodeAlignment)0;
+                _FDrv.BarcodeAlignment = TBarcodeAlignment.baCenter;
                 _FDrv.BarcodeParameter1 = 0;
                 _FDrv.BarcodeParameter2 = 0;
                 _FDrv.BarcodeParameter3 = 6;
                 _FDrv.BarcodeParameter4 = 0;
                 _FDrv.BarcodeParameter5 = 2;
 
-                _FDrv.BarcodeAlignment = (TBarcodeAlignment)0;
+                _FDrv.BarcodeAlignment = TBarcodeAlignment.baCenter;
                 int err = 0x50;
                 // Retries while the result is 0x50, with no delay or limit. The driver description
                 // is logged on every pass, including the successful one.
