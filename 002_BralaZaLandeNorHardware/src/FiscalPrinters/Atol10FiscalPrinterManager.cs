@@ -101,8 +101,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             fptr.setParam(65760, item.MarkingCode);
             fptr.setParam(65846, status);
             // Берём результат ККТ
-            var kktResult = item.OnlineValidationResult;
-            kktResult = fptr.getParamInt(65886);
+            var kktResult = fptr.getParamInt(65886);
             HardwareLog.Logger.Info($"ONLINE_VALIDATION_RESULT (ККТ) = {kktResult}");
             // Жёстко подставляем его
             fptr.setParam(65886, kktResult);
@@ -794,8 +793,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             // Set right before the document is closed. Its effect depends on the driver parameter
             // 65721.
             fptr.setParam(65721, true);
-            var result2 = fptr.endNonfiscalDocument();
-            if (result2 != Constants.LIBFPTR_OK)
+            var closeResult = fptr.endNonfiscalDocument();
+            if (closeResult != Constants.LIBFPTR_OK)
             {
                 LogError(NON_FISCAL_DOCUMENT_CLOSE_OPERATION);
             }
@@ -815,20 +814,20 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// Despite the name, IsCode128 is true when the IsQRBarcodeType setting parses as true and
-        /// selects QR; a missing or unparsable setting leaves it false and prints Code128.
+        /// isQR is true when the IsQRBarcodeType setting parses as true and selects QR; a missing
+        /// or unparsable setting leaves it false and prints Code128.
         /// </summary>
         private void PrintBarcode(string barCode)
         {
             HardwareLog.Logger.Info($"Драйвер Атол v10. Печать штрих-кода {barCode}");
-            bool IsCode128 = false;
-            bool.TryParse(ConfigurationManager.AppSettings["IsQRBarcodeType"], out IsCode128);
+            bool isQR = false;
+            bool.TryParse(ConfigurationManager.AppSettings["IsQRBarcodeType"], out isQR);
 
             
             fptr.setParam(Constants.LIBFPTR_PARAM_BARCODE, barCode);
             fptr.setParam(65538, 1);
              
-            if(!IsCode128)
+            if(!isQR)
             {
                 HardwareLog.Logger.Info("Драйвер Атол v10. Тип штрих-кода - Code128");
                 fptr.setParam(Constants.LIBFPTR_PARAM_BARCODE_TYPE, Constants.LIBFPTR_BT_CODE128);
@@ -877,8 +876,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
             fptr.setParam(65721, true);
 
-            var result2 = fptr.endNonfiscalDocument();
-            if (result2 != Constants.LIBFPTR_OK)
+            var closeResult = fptr.endNonfiscalDocument();
+            if (closeResult != Constants.LIBFPTR_OK)
             {
                 LogError(NON_FISCAL_DOCUMENT_CLOSE_OPERATION);
             }
@@ -1104,7 +1103,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             else if (!string.IsNullOrEmpty(buyReturn.CashierPwd)
                 && !string.IsNullOrEmpty(buyReturn.CashierName))
             {
-                SetCashierNameAndPassword(buyReturn.CashierName, buyReturn.CashierPwd.ToString());
+                SetCashierNameAndPassword(buyReturn.CashierName, buyReturn.CashierPwd);
             }
 
             if (!string.IsNullOrEmpty(buyReturn.ClientName))
@@ -1248,13 +1247,12 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
         }
 
         /// <summary>
-        /// Reads the paper flag 65594 from the same query; the local is named isConnected but holds
-        /// the paper state. Errors from queryData are not checked, so a failed query returns
-        /// whatever the flag read gives.
+        /// Reads the paper flag 65594 from the same query. Errors from queryData are not checked,
+        /// so a failed query returns whatever the flag read gives.
         /// </summary>
         public override bool IsPaperPresent()
         {
-            bool isConnected = false;
+            bool isPaperPresent = false;
 
 
             try
@@ -1263,13 +1261,13 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
                 fptr.setParam(Constants.LIBFPTR_PARAM_DATA_TYPE, 41);
                 fptr.queryData();
-                isConnected = fptr.getParamBool(65594);
+                isPaperPresent = fptr.getParamBool(65594);
             }
             finally
             {
                 this.CloseConnection();
             }
-            return (isConnected);
+            return (isPaperPresent);
         }
     }
 }
