@@ -241,7 +241,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 			}
 
 			HardwareLog.Logger.Info("Фискальник Атол. Закрытие чека.");
-            if (check.CashPayment > (decimal)0)
+            if (check.CashPayment > 0)
             {
                 // Decimal amounts become double because the driver properties are set as double.
                 // For example, 123.45m is sent as 123.45.
@@ -249,7 +249,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 _fprnClass.InvokeMember("TypeClose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 0 });
                 _fprnClass.InvokeMember("Payment", System.Reflection.BindingFlags.InvokeMethod, null, _printer, null);
             }
-            if (check.CardPayment > (decimal)0)
+            if (check.CardPayment > 0)
             {
                 _fprnClass.InvokeMember("Summ", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { (double)check.CardPayment });
                 _fprnClass.InvokeMember("TypeClose", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 1 });
@@ -310,7 +310,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 _fprnClass.InvokeMember("TaxTypeNumber", System.Reflection.BindingFlags.SetProperty, null, _printer, new object[] { 6 });
             }
             // TextWrap is always 1 here. Price is converted from decimal to double.
-            SaleItemRegistration(item.GoodsName, 1, (double)item.Price, item.Qty, (int)item.Departament, item.PaymentItemSign);
+            SaleItemRegistration(item.GoodsName, 1, (double)item.Price, item.Qty, item.Departament, item.PaymentItemSign);
             if (!string.IsNullOrEmpty(item.FreeField))
             {
                 PrintText(item.FreeField);
@@ -500,10 +500,10 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             get
             {
                 var result = 0;
-                object i = _fprnClass.InvokeMember("CurrentDeviceIndex", System.Reflection.BindingFlags.GetProperty, null, _printer, null);
+                object index = _fprnClass.InvokeMember("CurrentDeviceIndex", System.Reflection.BindingFlags.GetProperty, null, _printer, null);
                 CheckError("Ошибка получения индекса устройства.");
                 // A value that does not parse as an integer reads as 0.
-                Int32.TryParse(i.ToString(), out result);
+                Int32.TryParse(index.ToString(), out result);
                 return result;
             }
             set
