@@ -533,7 +533,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 {
                     // Convert.ToByte throws OverflowException for a department outside 0..255.
                     // GoodsName is passed in the WareCode position of ItemDepReceiptPlus.
-                    CheckError(ItemDepReceiptPlus(Convert.ToByte(item.Departament), Convert.ToByte(0), Convert.ToInt32(item.Price * 100), Convert.ToInt32(item.Qty * 1000), item.CountUnit, item.GoodsName, item.FreeField));
+                    CheckError(ItemDepReceiptPlus(Convert.ToByte(item.Departament), 0, Convert.ToInt32(item.Price * 100), Convert.ToInt32(item.Qty * 1000), item.CountUnit, item.GoodsName, item.FreeField));
                     if (ResultCode != 0)
                     {
                         HardwareLog.Logger.Info("Фискальник Азимут. Ошибка печати строки продажи! Код ошибки: " + ResultCode + " Описание ошибки: " + ErrorString + " Строка продажи: " + string.Format("item.GoodsName {0}, \"\", item.CountUnit {1}, \"\", \"\", item.Price{2}, {3}, 1",
@@ -910,8 +910,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
             // GetDate queries the device. Its return value is discarded, and the status is read
             // afterwards from field 2 through GetFldWord.
             int res = GetDate();
-            ushort X = (ushort)GetFldWord(2);
-            res = X;
+            ushort statusField = (ushort)GetFldWord(2);
+            res = statusField;
             // The day counts as open only when bit 0x800 of field 2 is set. DayOpened does not
             // call CheckError, so it leaves ResultCode unchanged.
             if ((res & 0x800) > 0)
