@@ -278,8 +278,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 new KeyValuePair<string, string>("api_token", token),
             }, GET_CURRENT_SESSION_DATA_URI);
             EnsureOperationSuccess(response);
-            var json = JObject.Parse(response);
-            return json;
+            return JObject.Parse(response);
         }
 
         /// <summary>
@@ -457,8 +456,8 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                     {
                         var abbrev = MakeAbbreviation(checkRow.GoodsName);
                         var tscSetting = System.Configuration.ConfigurationManager.AppSettings["IsNeedToUseTsc"];
-                        var boolResult = false;
-                        if (bool.TryParse(tscSetting, out boolResult) && boolResult)
+                        var useTsc = false;
+                        if (bool.TryParse(tscSetting, out useTsc) && useTsc)
                         {
                             PrintItemBarcodeTsc(checkRow.ItemId, abbrev);
                         }
@@ -831,7 +830,7 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
 
             // TSPL commands for a 30×20 mm label with a 2 mm gap: a Code 128 barcode 90 dots tall,
             // then the caption.
-            string zplStart =
+            string tsplStart =
                 "SIZE 30 mm,20 mm\r\n" +
                 "GAP 2 mm,0\r\n" +
                 "DENSITY 8\r\n" +
@@ -842,12 +841,12 @@ namespace BralaZa.LandeNor.Hardware.FiscalPrinters
                 $"BARCODE 30,25,\"128\",90,0,0,2,4,\"{itemId}\"\r\n" +
                 "TEXT 20,120,\"0\",0,16,16,\"";
 
-            string zplEnd =
+            string tsplEnd =
                 "\"\r\n" +
                 "PRINT 1,1\r\n";
 
-            byte[] ascii1 = Encoding.ASCII.GetBytes(zplStart);
-            byte[] ascii2 = Encoding.ASCII.GetBytes(zplEnd);
+            byte[] ascii1 = Encoding.ASCII.GetBytes(tsplStart);
+            byte[] ascii2 = Encoding.ASCII.GetBytes(tsplEnd);
 
             byte[] data =
                 new byte[ascii1.Length + cyrillic.Length + ascii2.Length];
