@@ -20,7 +20,7 @@ namespace BralaZa.LandeNor.Hardware
     /// </summary>
     public static class RawPrinterHelper
     {
-        // 1. --- Win32 API ---
+        // --- Win32 API ---
         [StructLayout(LayoutKind.Sequential)]
         public class DOCINFOA
         {
@@ -190,7 +190,7 @@ namespace BralaZa.LandeNor.Hardware
     
     
 
-// 2. --- Логгер ---
+// --- Логгер ---
     public class FilePrintLogger : IPrintLogger
     {
         /// <summary>
