@@ -36,8 +36,8 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
                     // same string.
                     resNumber += Convert.ToInt32(tempRes.Substring(i, 2), 16).ToString("D3");
                 }
-                HardwareLog.Logger.Info(string.Format("Считыватель карт PROX MF_RW_USB. Данные с порта: {0}. После преобразования: {1}", buff, resNumber.ToString()));
-                return resNumber.ToString();
+                HardwareLog.Logger.Info(string.Format("Считыватель карт PROX MF_RW_USB. Данные с порта: {0}. После преобразования: {1}", buff, resNumber));
+                return resNumber;
             }
             catch (Exception ex)
             {
