@@ -165,8 +165,8 @@ namespace BralaZa.LandeNor.Hardware.CardReaders
 
                 }
 
-                string LimitBoxes = "";
-                cardData.GetLimitBoxes(ref LimitBoxes);
+                string limitBoxes = "";
+                cardData.GetLimitBoxes(ref limitBoxes);
             }
         }
 
