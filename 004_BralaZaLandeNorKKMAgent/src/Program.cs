@@ -14,7 +14,7 @@ namespace BralaZa.LandeNor.KKMAgent
         /// </summary>
         private static Mutex mutex;
 
-        private static bool InstanceExists() 
+        private static bool IsOnlyInstance() 
         {
             // createdNew is true only for the first process to create this name, so the method
             // returns true when no other copy holds it.
@@ -39,7 +39,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
             try
             {
-                if (!InstanceExists())
+                if (!IsOnlyInstance())
                 {
                     MessageBox.Show("Запущена другая копия программы!");
                     return;
