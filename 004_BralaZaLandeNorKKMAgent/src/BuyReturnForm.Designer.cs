@@ -480,7 +480,7 @@ namespace BralaZa.LandeNor.KKMAgent
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Text = "Возврат";
-            this.Load += new System.EventHandler(this.SimpleSale_Load);
+            this.Load += new System.EventHandler(this.BuyReturnForm_Load);
             this.mainLayout.ResumeLayout(false);
             this.searchLayout.ResumeLayout(false);
             this.searchLayout.PerformLayout();

@@ -46,7 +46,7 @@ namespace BralaZa.LandeNor.KKMAgent
             productComboBox.SelectedIndex = -1;
         }
 
-        private void SimpleSale_Load(object sender, EventArgs e)
+        private void BuyReturnForm_Load(object sender, EventArgs e)
         {
             totalTextBox.Text = $"{0:C}";
             InitScanner();
@@ -130,12 +130,12 @@ namespace BralaZa.LandeNor.KKMAgent
             decimal.TryParse(priceTextBox.Text, out price);
 
             // Used when there is no ini file, or its key is missing or unparsable.
-            int taxmode = 13;
-            if (this.IniFile != null && !int.TryParse(this.IniFile.ReadINI("Default", "TaxNumber"), out taxmode))
+            int taxNumber = 13;
+            if (this.IniFile != null && !int.TryParse(this.IniFile.ReadINI("Default", "TaxNumber"), out taxNumber))
             {
-                taxmode = 13;
+                taxNumber = 13;
             }
-            BuyReturn.TaxNumber = taxmode;
+            BuyReturn.TaxNumber = taxNumber;
 
             // With a product chosen its name goes out as the product name and the typed reason is
             // ignored.
