@@ -103,8 +103,7 @@ namespace BralaZa.LandeNor.KKMAgent
             TspiotPmsrVersion = Application.ProductVersion;
             TspiotPmsrId = PMSR_ID;
 
-            String csum = Assembly.GetExecutingAssembly().Location;
-            TspiotToken = Crc32.GetFileChecksum(csum);
+            TspiotToken = Crc32.GetFileChecksum(Assembly.GetExecutingAssembly().Location);
 
             forceOffline = Boolean.Parse(IniFile.ReadINI("Default", "ForceOfflineMode"));
             isNeedAlwaysUseDefaultCashier = Boolean.Parse(IniFile.ReadINI("Default", "IsNeedAlwaysUseDefaultCashier"));
@@ -254,15 +253,15 @@ namespace BralaZa.LandeNor.KKMAgent
                 {
                     while ((readText = reader.ReadLine()) != null)
                     {
-                        var textParamss = readText.Split('\t');
-                        if (textParamss.Length < 4)
+                        var fields = readText.Split('\t');
+                        if (fields.Length < 4)
                             continue; //Пустая или неполная строка
                         CashierData cashierData = new CashierData()
                         {
-                            FullName = textParamss[0],
-                            Login = textParamss[1],
-                            Password = textParamss[2],
-                            PasswordInFitness = textParamss[3]
+                            FullName = fields[0],
+                            Login = fields[1],
+                            Password = fields[2],
+                            PasswordInFitness = fields[3]
                         };
                         Cashiers.Add(cashierData);
                     }
@@ -783,13 +782,13 @@ namespace BralaZa.LandeNor.KKMAgent
                     this.AddLogMessage($"Запрос: {requestText}");
                     CheckMarkingCodeViaLocalModuleObject checkMarkingCodeObj = null;
                     checkMarkingCodeObj = (this.ConvertJsonToObject(requestText, typeof(CheckMarkingCodeViaLocalModuleObject))) as CheckMarkingCodeViaLocalModuleObject;
-                    KKMOperationResult result1 = null;
+                    KKMOperationResult operationResult = null;
                     if (checkMarkingCodeObj != null)
                     {
                         var checkCodeResult = HonestSignHelper.CheckMarkingCodeByAllowModeViaLocalModule(
                             HSToken, LMLogin, LMPassword, LMHost, checkMarkingCodeObj.MarkingCode);
 
-                        result1 = new KKMOperationResult()
+                        operationResult = new KKMOperationResult()
                         {
                             success = checkCodeResult.Status,
                             operationInfo = checkCodeResult.IndustryInfo,
@@ -798,13 +797,13 @@ namespace BralaZa.LandeNor.KKMAgent
                     }
                     else
                     {
-                        result1 = new KKMOperationResult() 
+                        operationResult = new KKMOperationResult() 
                         { 
                             success = false, 
                             errorMessage = "Некорректные данные для проверки!" 
                         };
                     }
-                    string checkResult = result1.ToJSON();
+                    string checkResult = operationResult.ToJSON();
                     SendRespone(context, checkResult);
                     this.AddLogMessage("Результат проверки: " + checkResult);
                     break;
@@ -1657,7 +1656,7 @@ namespace BralaZa.LandeNor.KKMAgent
             {
                 this.BeginInvoke(new ThreadStart(() =>
                 {
-                    String dt = String.Format("{0:HH:mm:ss} {1}{2}", DateTime.Now, message, Environment.NewLine);
+                    String logLine = String.Format("{0:HH:mm:ss} {1}{2}", DateTime.Now, message, Environment.NewLine);
                     logTextBox.SelectionStart = this.logTextBox.TextLength;
                     logTextBox.SelectionLength = 0;
                     if (error)
@@ -1668,7 +1667,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         logTextBox.SelectionColor = Color.Black;
                     }
-                    logTextBox.AppendText(dt);
+                    logTextBox.AppendText(logLine);
                     logTextBox.SelectionColor = Color.Black;
                     logTextBox.SelectionStart = this.logTextBox.TextLength;
                     logTextBox.ScrollToCaret();
