@@ -132,7 +132,7 @@ namespace BralaZa.LandeNor.KKMAgent
             {
                 if (Boolean.Parse(this.IniFile.ReadINI("Default", "IsNeedToConnectPinpad")))
                 {
-                    AddLogMessage(String.Format("Используется не автономный банковский терминал! Подключаемся"));
+                    AddLogMessage("Используется не автономный банковский терминал! Подключаемся");
                     fAcquiringManager = new SberbankAcquiringProviderManager();
                 }
                 return true;
@@ -169,7 +169,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     AddLogMessage(String.Format("Подключение фискального регистратора через порт {0}", port));
                     if (!SerialPort.GetPortNames().Contains(port))
                     {
-                        AddLogMessage("Указанный в настройках COM-порт \"" + port.ToString() + "\" отсутствует в системе! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\", подключен ли фискальный регистратор к компьютеру и включен ли он!", true);
+                        AddLogMessage("Указанный в настройках COM-порт \"" + port + "\" отсутствует в системе! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\", подключен ли фискальный регистратор к компьютеру и включен ли он!", true);
                         return false;
                     }
                     SerialPort serialPort = new SerialPort(port);
@@ -182,7 +182,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     serialPort.Dispose();
                     if (!isPortFree)
                     {
-                        AddLogMessage("COM-порт " + port.ToString() + " недоступен! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\"! Если открыто ПО для работы с фискальным регистратором (Драйвер ККМ), то необходимо закрыть его и перезапустить ККМ Агент", true);
+                        AddLogMessage("COM-порт " + port + " недоступен! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\"! Если открыто ПО для работы с фискальным регистратором (Драйвер ККМ), то необходимо закрыть его и перезапустить ККМ Агент", true);
                         return false;
                     }
                 }
@@ -227,7 +227,7 @@ namespace BralaZa.LandeNor.KKMAgent
                         LoadCashiersFromFile();
                         AddLogMessage($"Список кассиров загружен. В списке {Cashiers.Count} кассир(ов)");
                         break;
-                };
+                }
                 return true;
             }
             catch (Exception ex)
@@ -241,7 +241,7 @@ namespace BralaZa.LandeNor.KKMAgent
         //Загрузка списка кассиров из файла
         public static void LoadCashiersFromFile()
         {
-            var filePath = $"users.txt";
+            var filePath = "users.txt";
             try
             {
                 if (!File.Exists(filePath))
@@ -249,7 +249,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     File.CreateText(filePath).Close();
                 }
                 String readText;
-                using (StreamReader reader = new StreamReader(string.Format("users.txt"), System.Text.Encoding.UTF8))
+                using (StreamReader reader = new StreamReader("users.txt", System.Text.Encoding.UTF8))
                 {
                     while ((readText = reader.ReadLine()) != null)
                     {
@@ -276,7 +276,7 @@ namespace BralaZa.LandeNor.KKMAgent
         //Сохранение списка кассиров в файл
         public static void SaveCashiersToFile()
         {
-            using (StreamWriter sw = new StreamWriter(string.Format("users.txt"), false, System.Text.Encoding.UTF8))
+            using (StreamWriter sw = new StreamWriter("users.txt", false, System.Text.Encoding.UTF8))
             {
                 foreach (CashierData cashier in ServerForm.Cashiers)
                 {
@@ -745,7 +745,6 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         if (PrintZReport())
                         {
-                            var result = new KKMOperationResult { success = true };
                             SendRespone(context, "SUCC");
                         }
                         else
@@ -763,7 +762,6 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         if (PrintXReport())
                         {
-                            var result = new KKMOperationResult { success = true };
                             SendRespone(context, "SUCC");
                         }
                         else
@@ -780,8 +778,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     //читаем запрос
                     requestText = this.GetRequest(request);
                     this.AddLogMessage($"Запрос: {requestText}");
-                    CheckMarkingCodeViaLocalModuleObject checkMarkingCodeObj = null;
-                    checkMarkingCodeObj = (this.ConvertJsonToObject(requestText, typeof(CheckMarkingCodeViaLocalModuleObject))) as CheckMarkingCodeViaLocalModuleObject;
+                    CheckMarkingCodeViaLocalModuleObject checkMarkingCodeObj = (this.ConvertJsonToObject(requestText, typeof(CheckMarkingCodeViaLocalModuleObject))) as CheckMarkingCodeViaLocalModuleObject;
                     KKMOperationResult operationResult = null;
                     if (checkMarkingCodeObj != null)
                     {
@@ -1125,8 +1122,7 @@ namespace BralaZa.LandeNor.KKMAgent
             //Извлекаем данные из запроса
             MemoryStream buffer = new MemoryStream();
             request.InputStream.CopyTo(buffer);
-            string requestContents = System.Text.Encoding.UTF8.GetString(buffer.ToArray());
-            return requestContents;
+            return System.Text.Encoding.UTF8.GetString(buffer.ToArray());
         }
 
         bool ConfirmSale()
@@ -1810,7 +1806,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
         private void ServerForm_Load(object sender, EventArgs e)
         {
-            this.Text = this.Text = this.Text + " v" + Application.ProductVersion;
+            this.Text = this.Text + " v" + Application.ProductVersion;
             AgentDatabase.Initialize();
             isAcquiringConnected = ConnectToPinpad();
             isKKMConnected = ConnectToKKM();
