@@ -76,7 +76,7 @@ namespace BralaZa.LandeNor.Utils
                                     time = long.MaxValue;
                                 if (time != long.MaxValue)
                                 {
-                                    cdnList.Add(item["host"].ToString().ToString(), time);
+                                    cdnList.Add(item["host"].ToString(), time);
                                 }
                             }
                         }
@@ -241,7 +241,7 @@ namespace BralaZa.LandeNor.Utils
         }
         private static string GetCisFromMarkingCode(string markingCode)
         {
-            return markingCode.Substring(0, 31); ;
+            return markingCode.Substring(0, 31);
         }
 
         /// <summary>
@@ -269,7 +269,6 @@ namespace BralaZa.LandeNor.Utils
         private static LocalModuleStatus GetLocalModuleStatus(string login, string password, string localMooduleAddress)
         {
             LocalModuleStatus status = LocalModuleStatus.Unknown;
-            string response = String.Empty;
             try
             {
                 status = ParseLocalModuleStatusResponse(GetResponseFromLocalModule(login, password, localMooduleAddress + GET_LOCAL_MODULE_STATUS, null, "", false));
@@ -349,17 +348,17 @@ namespace BralaZa.LandeNor.Utils
                             result.Status = false;
                             result.IsServerError = true;
                             result.ErrorDescription = "Ошибка проверки КМ! Сервис не вернул таймстемп запроса";
-                            return result; ;
+                            return result;
                         }
                         // get general result of check
                         if (responseObject.ContainsKey("codes"))
                         {
-                            JArray jarray = responseObject["codes"] as JArray;
-                            if (jarray != null)
+                            JArray codes = responseObject["codes"] as JArray;
+                            if (codes != null)
                             {
                                 // Every entry in codes overwrites the same fields, so with several
                                 // entries only the last one counts.
-                                foreach (JToken item in jarray)
+                                foreach (JToken item in codes)
                                 {
                                     if (item["cis"] != null)
                                     {
@@ -395,8 +394,7 @@ namespace BralaZa.LandeNor.Utils
                                         // The parsed date is relabelled as UTC without any
                                         // conversion, yet it is compared later with local
                                         // DateTime.Now.
-                                        DateTime dateTimeUtc = DateTime.SpecifyKind(DateTime.Parse(item["expireDate"].ToString()), DateTimeKind.Utc);
-                                        result.ExpireDate = dateTimeUtc;
+                                        result.ExpireDate = DateTime.SpecifyKind(DateTime.Parse(item["expireDate"].ToString()), DateTimeKind.Utc);
                                     }
                                     else
                                     {
@@ -428,7 +426,7 @@ namespace BralaZa.LandeNor.Utils
                                 result.Status = false;
                                 result.IsServerError = true;
                                 result.ErrorDescription = "Ошибка проверки КМ! Сервис не вернул результаты проверки";
-                                return result; ;
+                                return result;
                             }
                         }
                         else
@@ -436,7 +434,7 @@ namespace BralaZa.LandeNor.Utils
                             result.Status = false;
                             result.IsServerError = true;
                             result.ErrorDescription = "Ошибка проверки КМ! Сервис не вернул описание результата проверки";
-                            return result; ;
+                            return result;
                         }
                     }
                     else
