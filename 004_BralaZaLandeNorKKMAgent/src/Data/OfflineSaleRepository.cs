@@ -418,13 +418,13 @@ ORDER BY s.SaleDate DESC
 
 				cmd.Parameters.AddWithValue("$id", saleId);
 
-				var obj = cmd.ExecuteScalar();
+				var exported = cmd.ExecuteScalar();
 
 				// ExecuteScalar returns null when no row matches.
-				if (obj == null)
+				if (exported == null)
 					return false;
 
-				return Convert.ToInt32(obj) == 1;
+				return Convert.ToInt32(exported) == 1;
 			}
 		}
 	}
