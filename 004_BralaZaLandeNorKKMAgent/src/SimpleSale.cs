@@ -269,8 +269,8 @@ namespace BralaZa.LandeNor.KKMAgent
                     return;
                 }
 
-                // The duplicate check runs on the normalized code, the same form that is stored at
-                // line 302. Two raw scans that normalize to the same string count as one code.
+                // The duplicate check runs on the normalized code, the same form that is stored
+                // below. Two raw scans that normalize to the same string count as one code.
                 if (_currentReceiptCodes.Contains(markingCode))
                 {
                     MessageBox.Show("Данный код уже добавлен в чек.");
