@@ -450,7 +450,7 @@ namespace BralaZa.LandeNor.KKMAgent
                             {
                                 if ((DateTime.Now - lastSaleTime).TotalSeconds < 30)
                                 {
-                                    AddLogMessage($"Запрет печати повторного чека по продаже в течении одной минуты!", true);
+                                    AddLogMessage("Запрет печати повторного чека по продаже в течении одной минуты!", true);
                                     ShowNotification("Запрет печати повторного чека по продаже в течении одной минуты!");
                                     SendRespone(context, new KKMOperationResult() { success = false, errorMessage = LastErrorDescription }.ToJSON());
                                     return;
