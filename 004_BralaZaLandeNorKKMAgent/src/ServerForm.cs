@@ -78,7 +78,7 @@ namespace BralaZa.LandeNor.KKMAgent
         String TspiotToken = String.Empty;
         String AllowedOrigins = String.Empty;
 
-        private readonly SoldMarkingRepository _soldStorage =
+        private readonly SoldMarkingRepository _soldMarkings =
             new SoldMarkingRepository();
 
         private readonly OfflineSaleRepository _offlineSales =
@@ -846,7 +846,7 @@ namespace BralaZa.LandeNor.KKMAgent
                         Helper.NormalizeMarkingCode(
                             checkRequest.MarkingCode);
 
-                    if (_soldStorage.Exists(
+                    if (_soldMarkings.Exists(
                             checkRequest.MarkingCode))
                     {
                         var blockedDto =
@@ -1236,7 +1236,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         string normalized = Helper.NormalizeMarkingCode(row.MarkingCode);
 
-                        _soldStorage.Add(
+                        _soldMarkings.Add(
                             normalized,
                             check.IsOfflineSale ? "AGENT" : "CRM");
 
@@ -1438,7 +1438,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
                 if (!string.IsNullOrWhiteSpace(buyReturn.MarkingCode))
                 {
-                    bool removed = _soldStorage.Remove(
+                    bool removed = _soldMarkings.Remove(
                         Helper.NormalizeMarkingCode(buyReturn.MarkingCode));
 
                     AddLogMessage(
