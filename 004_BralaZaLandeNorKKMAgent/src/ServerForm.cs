@@ -78,7 +78,7 @@ namespace BralaZa.LandeNor.KKMAgent
         String TspiotToken = String.Empty;
         String AllowedOrigins = String.Empty;
 
-        private readonly SoldMarkingRepository _soldStorage =
+        private readonly SoldMarkingRepository _soldMarkings =
             new SoldMarkingRepository();
 
         private readonly OfflineSaleRepository _offlineSales =
@@ -103,8 +103,7 @@ namespace BralaZa.LandeNor.KKMAgent
             TspiotPmsrVersion = Application.ProductVersion;
             TspiotPmsrId = PMSR_ID;
 
-            String csum = Assembly.GetExecutingAssembly().Location;
-            TspiotToken = Crc32.GetFileChecksum(csum);
+            TspiotToken = Crc32.GetFileChecksum(Assembly.GetExecutingAssembly().Location);
 
             forceOffline = Boolean.Parse(IniFile.ReadINI("Default", "ForceOfflineMode"));
             isNeedAlwaysUseDefaultCashier = Boolean.Parse(IniFile.ReadINI("Default", "IsNeedAlwaysUseDefaultCashier"));
@@ -133,7 +132,7 @@ namespace BralaZa.LandeNor.KKMAgent
             {
                 if (Boolean.Parse(this.IniFile.ReadINI("Default", "IsNeedToConnectPinpad")))
                 {
-                    AddLogMessage(String.Format("Используется не автономный банковский терминал! Подключаемся"));
+                    AddLogMessage("Используется не автономный банковский терминал! Подключаемся");
                     fAcquiringManager = new SberbankAcquiringProviderManager();
                 }
                 return true;
@@ -170,7 +169,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     AddLogMessage(String.Format("Подключение фискального регистратора через порт {0}", port));
                     if (!SerialPort.GetPortNames().Contains(port))
                     {
-                        AddLogMessage("Указанный в настройках COM-порт \"" + port.ToString() + "\" отсутствует в системе! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\", подключен ли фискальный регистратор к компьютеру и включен ли он!", true);
+                        AddLogMessage("Указанный в настройках COM-порт \"" + port + "\" отсутствует в системе! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\", подключен ли фискальный регистратор к компьютеру и включен ли он!", true);
                         return false;
                     }
                     SerialPort serialPort = new SerialPort(port);
@@ -183,7 +182,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     serialPort.Dispose();
                     if (!isPortFree)
                     {
-                        AddLogMessage("COM-порт " + port.ToString() + " недоступен! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\"! Если открыто ПО для работы с фискальным регистратором (Драйвер ККМ), то необходимо закрыть его и перезапустить ККМ Агент", true);
+                        AddLogMessage("COM-порт " + port + " недоступен! Проверьте правильно ли указан порт фискального регистратора в разделе \"Настройки -> ККМ\"! Если открыто ПО для работы с фискальным регистратором (Драйвер ККМ), то необходимо закрыть его и перезапустить ККМ Агент", true);
                         return false;
                     }
                 }
@@ -228,7 +227,7 @@ namespace BralaZa.LandeNor.KKMAgent
                         LoadCashiersFromFile();
                         AddLogMessage($"Список кассиров загружен. В списке {Cashiers.Count} кассир(ов)");
                         break;
-                };
+                }
                 return true;
             }
             catch (Exception ex)
@@ -242,7 +241,7 @@ namespace BralaZa.LandeNor.KKMAgent
         //Загрузка списка кассиров из файла
         public static void LoadCashiersFromFile()
         {
-            var filePath = $"users.txt";
+            var filePath = "users.txt";
             try
             {
                 if (!File.Exists(filePath))
@@ -250,19 +249,19 @@ namespace BralaZa.LandeNor.KKMAgent
                     File.CreateText(filePath).Close();
                 }
                 String readText;
-                using (StreamReader reader = new StreamReader(string.Format("users.txt"), System.Text.Encoding.UTF8))
+                using (StreamReader reader = new StreamReader("users.txt", System.Text.Encoding.UTF8))
                 {
                     while ((readText = reader.ReadLine()) != null)
                     {
-                        var textParamss = readText.Split('\t');
-                        if (textParamss.Length < 4)
+                        var fields = readText.Split('\t');
+                        if (fields.Length < 4)
                             continue; //Пустая или неполная строка
                         CashierData cashierData = new CashierData()
                         {
-                            FullName = textParamss[0],
-                            Login = textParamss[1],
-                            Password = textParamss[2],
-                            PasswordInFitness = textParamss[3]
+                            FullName = fields[0],
+                            Login = fields[1],
+                            Password = fields[2],
+                            PasswordInFitness = fields[3]
                         };
                         Cashiers.Add(cashierData);
                     }
@@ -277,7 +276,7 @@ namespace BralaZa.LandeNor.KKMAgent
         //Сохранение списка кассиров в файл
         public static void SaveCashiersToFile()
         {
-            using (StreamWriter sw = new StreamWriter(string.Format("users.txt"), false, System.Text.Encoding.UTF8))
+            using (StreamWriter sw = new StreamWriter("users.txt", false, System.Text.Encoding.UTF8))
             {
                 foreach (CashierData cashier in ServerForm.Cashiers)
                 {
@@ -451,7 +450,7 @@ namespace BralaZa.LandeNor.KKMAgent
                             {
                                 if ((DateTime.Now - lastSaleTime).TotalSeconds < 30)
                                 {
-                                    AddLogMessage($"Запрет печати повторного чека по продаже в течении одной минуты!", true);
+                                    AddLogMessage("Запрет печати повторного чека по продаже в течении одной минуты!", true);
                                     ShowNotification("Запрет печати повторного чека по продаже в течении одной минуты!");
                                     SendRespone(context, new KKMOperationResult() { success = false, errorMessage = LastErrorDescription }.ToJSON());
                                     return;
@@ -746,7 +745,6 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         if (PrintZReport())
                         {
-                            var result = new KKMOperationResult { success = true };
                             SendRespone(context, "SUCC");
                         }
                         else
@@ -764,7 +762,6 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         if (PrintXReport())
                         {
-                            var result = new KKMOperationResult { success = true };
                             SendRespone(context, "SUCC");
                         }
                         else
@@ -781,15 +778,14 @@ namespace BralaZa.LandeNor.KKMAgent
                     //читаем запрос
                     requestText = this.GetRequest(request);
                     this.AddLogMessage($"Запрос: {requestText}");
-                    CheckMarkingCodeViaLocalModuleObject checkMarkingCodeObj = null;
-                    checkMarkingCodeObj = (this.ConvertJsonToObject(requestText, typeof(CheckMarkingCodeViaLocalModuleObject))) as CheckMarkingCodeViaLocalModuleObject;
-                    KKMOperationResult result1 = null;
+                    CheckMarkingCodeViaLocalModuleObject checkMarkingCodeObj = (this.ConvertJsonToObject(requestText, typeof(CheckMarkingCodeViaLocalModuleObject))) as CheckMarkingCodeViaLocalModuleObject;
+                    KKMOperationResult operationResult = null;
                     if (checkMarkingCodeObj != null)
                     {
                         var checkCodeResult = HonestSignHelper.CheckMarkingCodeByAllowModeViaLocalModule(
                             HSToken, LMLogin, LMPassword, LMHost, checkMarkingCodeObj.MarkingCode);
 
-                        result1 = new KKMOperationResult()
+                        operationResult = new KKMOperationResult()
                         {
                             success = checkCodeResult.Status,
                             operationInfo = checkCodeResult.IndustryInfo,
@@ -798,13 +794,13 @@ namespace BralaZa.LandeNor.KKMAgent
                     }
                     else
                     {
-                        result1 = new KKMOperationResult() 
+                        operationResult = new KKMOperationResult() 
                         { 
                             success = false, 
                             errorMessage = "Некорректные данные для проверки!" 
                         };
                     }
-                    string checkResult = result1.ToJSON();
+                    string checkResult = operationResult.ToJSON();
                     SendRespone(context, checkResult);
                     this.AddLogMessage("Результат проверки: " + checkResult);
                     break;
@@ -850,7 +846,7 @@ namespace BralaZa.LandeNor.KKMAgent
                         Helper.NormalizeMarkingCode(
                             checkRequest.MarkingCode);
 
-                    if (_soldStorage.Exists(
+                    if (_soldMarkings.Exists(
                             checkRequest.MarkingCode))
                     {
                         var blockedDto =
@@ -1126,8 +1122,7 @@ namespace BralaZa.LandeNor.KKMAgent
             //Извлекаем данные из запроса
             MemoryStream buffer = new MemoryStream();
             request.InputStream.CopyTo(buffer);
-            string requestContents = System.Text.Encoding.UTF8.GetString(buffer.ToArray());
-            return requestContents;
+            return System.Text.Encoding.UTF8.GetString(buffer.ToArray());
         }
 
         bool ConfirmSale()
@@ -1241,7 +1236,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         string normalized = Helper.NormalizeMarkingCode(row.MarkingCode);
 
-                        _soldStorage.Add(
+                        _soldMarkings.Add(
                             normalized,
                             check.IsOfflineSale ? "AGENT" : "CRM");
 
@@ -1443,7 +1438,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
                 if (!string.IsNullOrWhiteSpace(buyReturn.MarkingCode))
                 {
-                    bool removed = _soldStorage.Remove(
+                    bool removed = _soldMarkings.Remove(
                         Helper.NormalizeMarkingCode(buyReturn.MarkingCode));
 
                     AddLogMessage(
@@ -1657,7 +1652,7 @@ namespace BralaZa.LandeNor.KKMAgent
             {
                 this.BeginInvoke(new ThreadStart(() =>
                 {
-                    String dt = String.Format("{0:HH:mm:ss} {1}{2}", DateTime.Now, message, Environment.NewLine);
+                    String logLine = String.Format("{0:HH:mm:ss} {1}{2}", DateTime.Now, message, Environment.NewLine);
                     logTextBox.SelectionStart = this.logTextBox.TextLength;
                     logTextBox.SelectionLength = 0;
                     if (error)
@@ -1668,7 +1663,7 @@ namespace BralaZa.LandeNor.KKMAgent
                     {
                         logTextBox.SelectionColor = Color.Black;
                     }
-                    logTextBox.AppendText(dt);
+                    logTextBox.AppendText(logLine);
                     logTextBox.SelectionColor = Color.Black;
                     logTextBox.SelectionStart = this.logTextBox.TextLength;
                     logTextBox.ScrollToCaret();
@@ -1811,7 +1806,7 @@ namespace BralaZa.LandeNor.KKMAgent
 
         private void ServerForm_Load(object sender, EventArgs e)
         {
-            this.Text = this.Text = this.Text + " v" + Application.ProductVersion;
+            this.Text = this.Text + " v" + Application.ProductVersion;
             AgentDatabase.Initialize();
             isAcquiringConnected = ConnectToPinpad();
             isKKMConnected = ConnectToKKM();
