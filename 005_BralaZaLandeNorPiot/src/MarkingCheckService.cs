@@ -45,9 +45,7 @@ namespace BralaZa.LandeNor.Piot
                     return MarkingCheckResult.Fail("Нет результата проверки.");
                 }
 
-                var responseCode = codeResponse.Code;
-
-                switch (responseCode)
+                switch (codeResponse.Code)
                 {
                     // 203 switches on emergency mode and allows the sale with no raw data or
                     // request id, so no receipt extra data is produced.
