@@ -22,7 +22,7 @@ namespace BralaZa.ACSAgent
 
         private static Mutex mutex;
 
-        private static bool InstanceExists()
+        private static bool IsOnlyInstance()
         {
             bool result;
 
@@ -102,7 +102,7 @@ namespace BralaZa.ACSAgent
                     ServiceBase[] ServicesToRun = { new ACSAgentService() };
                     ServiceBase.Run(ServicesToRun);
                 }
-                else if (!InstanceExists())
+                else if (!IsOnlyInstance())
                     MessageBox.Show(@"Запущена другая копия программы!");
                 else
                 {
